@@ -1,0 +1,19 @@
+using UnityEngine;
+using GameFramework.Core;
+using GameFramework.Core.Controllers;
+using GameFramework.Environment;
+
+
+namespace GameFramework.Evironment
+{
+	/// <summary>
+	/// Environment controller that adds no behaviour to EnvironmentController.
+	/// </summary>
+	public class RegisterEnvironment : EnvironmentController
+	{
+        // Use this for initialization
+        public RegisterEnvironment()
+        {
+        }
+    }
+}
