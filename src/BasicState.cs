@@ -3,6 +3,16 @@ using System;
 using System.Collections;
 using Bellarel.StorySign.Core.Manifest;
 
+interface IState
+{
+    void Init();
+    void StartState();
+    void StopState();
+    void PauseState();
+    GameObject GetGameObject();
+    void TransitionIn();
+    void ChangeState(Manifest.AppState newState);
+}
 
 /// <summary>
 /// Base screen state. Start shows the object. Init, Stop and Pause all hide it.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Bellarel.StorySign;
 using Bellarel.StorySign.Core.Manifest;
 using GameFramework.Audio;
 using TMPro;

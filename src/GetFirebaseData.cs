@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using Bellarel.StorySign;
 using Bellarel.StorySign.Core.Manifest;
 using Bellarel.Utils;
 using Firebase.Database;
@@ -625,7 +626,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 				    // on any value that is not an integer.
 				    string liveCRC = DecimaltoHex( json["CRC"].ToString() );
 
-				    result.Invoke( url, bundleID, liveCRC, bT );
+				    result.Invoke( liveCRC, bundleID, url, bT );
 			    }
 		    }
 		}

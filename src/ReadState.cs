@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Bellarel.StorySign;
 using Bellarel.StorySign.UI;
 using Bellarel.StorySign.Core.Manifest;
 using Bellarel.StorySign.Video;

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Bellarel.StorySign;
 using Bellarel.StorySign.Core.Manifest;
 using GameFramework.Core.Controllers;
 using GameFramework.Core.Manifest;

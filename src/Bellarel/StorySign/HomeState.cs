@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine.Video;
 using UnityEngine;
 using GameFramework.Audio;
-using GameFramework.Globals;
 using GameFramework.UI;
 using GameFramework.Menus;
 using Bellarel.StorySign.Buttons;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Spine;
-using Spine.Unity;
 using GameFramework.Core.Manifest;
 using GameFramework.Core.Controllers;
 using System;

@@ -5,7 +5,6 @@ using GameFramework.Core.Controllers;
 using GameFramework.Core.Manifest;
 using GameFramework.Audio;
 using DarkTonic.MasterAudio;
-using AssetBundles;
 
 
 namespace GameFramework.Audio

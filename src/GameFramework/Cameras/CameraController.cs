@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameFramework.Core.Controllers;
-using GameFramework.Core.SaveLoad;
 using Lean.Touch;
 using System;
 using System.Collections;

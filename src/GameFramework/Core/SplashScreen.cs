@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using GameFramework.Core.Controllers;
 using GameFramework.Core.Manifest;
 using Manifest = GameFramework.Core.Manifest;
-using TortaFen.Core;
 using UnityEngine.UI;
 
 namespace GameFramework.Core

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GameFramework.Core;
 using GameFramework.Core.Controllers;
-using GameFramework.Environment;
 
 
 namespace GameFramework.Evironment

@@ -6,15 +6,10 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using GameFramework.Audio;
 using GameFramework.Core.Manifest;
-using GameFramework.Core.UnityScripts.Managers;
-using GameFramework.Managers;
-using GameFramework.Menus.MenuEvents;
 using GameFramework.UI.Buttons;
 using GameFramework.UI.GUIDreams;
 using GameFramework.UI.Utils;
-using QuickPopupPanel;
 using UnityEngine.SceneManagement;
-using MenuClasses = GameFramework.Menus.MenuClasses;
 using MenuType = GameFramework.Menus.MenuType;
 
 namespace GameFramework.PlayerInput

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Lean.Touch;
 using TMPro;
 using Bellarel.StorySign.Core;
-using GameFramework.Core.Manager;
 using GameFramework.Core.Manifest.UI;
 using static GameFramework.Core.Manifest.UI.CarouselManifest;
 using GameFramework.UI.Buttons;

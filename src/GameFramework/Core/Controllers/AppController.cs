@@ -534,7 +534,7 @@ namespace GameFramework.Core.Controllers {
             LoadGameScene (gameScene);
         }
 
-        private void LoadGameScene (GameFramework.Core.Manifest.GameScene.Name gameScene) {
+        public void LoadGameScene (GameFramework.Core.Manifest.GameScene.Name gameScene) {
             // A request for the scene that is already active is ignored, except MainMenu, which
             // can always be reloaded. A request made while a load is in progress is dropped.
             if (activeGameScene != gameScene || (activeGameScene == GameFramework.Core.Manifest.GameScene.Name.MainMenu && gameScene == GameFramework.Core.Manifest.GameScene.Name.MainMenu)) {

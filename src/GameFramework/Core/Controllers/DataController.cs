@@ -2,7 +2,6 @@ using UnityEngine;
 using GameFramework.Core.Manifest;
 using VoxelBusters.RuntimeSerialization;
 using VoxelBusters;
-using GameFramework.Core.Managers;
 
 namespace GameFramework.Core.Controllers {
     /// <summary>

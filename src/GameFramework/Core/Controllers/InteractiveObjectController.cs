@@ -1,6 +1,5 @@
 using GameFramework.Core;
 using GameFramework.Core.Controllers;
-using GameFramework.Core.Manifest.Input;
 using Lean.Touch;
 using System.Collections.Generic;
 using UnityEngine;

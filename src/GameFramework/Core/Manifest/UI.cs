@@ -1,9 +1,9 @@
-namespace GameFramework.Core.Manifest
+namespace GameFramework.Core.Manifest.UI
 {
     /// <summary>
     /// Carousel kinds used by the UI.
     /// </summary>
-    public class UI
+    public class CarouselManifest
     {
         public enum CAROUSELTYPE
         {

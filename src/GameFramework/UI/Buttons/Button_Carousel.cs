@@ -2,7 +2,6 @@ using GameFramework.PlayerInput;
 using GameFramework.Audio;
 using GameFramework.UI.GUIDreams;
 using GameFramework.Core.Manifest.UI;
-using static GameFramework.Core.Manifest.UI.ButtonManifest;
 using UnityEngine;
 using Bellarel.StorySign.Core.Manifest;
 using static global::Bellarel.StorySign.Core.Manifest.Manifest;

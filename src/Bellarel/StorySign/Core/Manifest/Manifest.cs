@@ -131,7 +131,8 @@ namespace Bellarel.StorySign.Core.Manifest
 			Scan,
 			Read,
 			Finished,
-			HowToPlay
+			HowToPlay,
+			Intro
 		};
 
 		public enum BookState
