@@ -5,6 +5,9 @@ using Xunit;
 
 public class PageRecognitionTests
 {
+    // No app runs beside these tests: its scan and read screens listen for recognised pages too.
+    public PageRecognitionTests() => UnityEngine.Host.Reset();
+
     static PageData Page(string id, string text, string detection, string duplicate = null)
     {
         string dup = duplicate == null ? "" : ",\"contains_duplicate_line\":\"" + duplicate + "\"";
