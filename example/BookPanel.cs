@@ -59,10 +59,11 @@ namespace Example
             var statusGo = Node("Status", book.transform);
             Group(statusGo, 0f, false);
             var status = statusGo.AddComponent<BookStatusDisplay>();
-            status.label_status = Label("Label_Status", statusGo.transform);
             status.display_status_download = Node("Status_Download", statusGo.transform);
             status.label_download = Label("Label_Download", status.display_status_download.transform);
             status.display_status_downloading = Node("Status_Downloading", statusGo.transform);
+            // The status text (downloading, download error) belongs to the downloading display.
+            status.label_status = Label("Label_Status", status.display_status_downloading.transform);
             status.label_downloading = Label("Label_Downloading", status.display_status_downloading.transform);
             status.display_status_comingsoon = Node("Status_ComingSoon", statusGo.transform);
             status.label_comingsoon = Copy("Label_ComingSoon", status.display_status_comingsoon.transform, APPCOPY.label_book_empty);

@@ -382,7 +382,7 @@ internal class ReadState : GameFramework.Menus.MenuPanel {
 		sentenceTextAnimation.FadeCanvasGroup (0, 0.4f);
 		StartCoroutine (canvasGroup_video_wave.TransitionCanvasGroupAlpha (0, 0.6f));
 		StartCoroutine (groupAlpha_video.TransitionCanvasGroupAlpha (0, 0.6f));
-		canvasGroupAlpha_bg_turq.TransitionCanvasGroupAlpha(1, 0.5f);
+		StartCoroutine (canvasGroupAlpha_bg_turq.TransitionCanvasGroupAlpha (1, 0.5f));
 
 
 		yield return new WaitForSeconds (0.8f);

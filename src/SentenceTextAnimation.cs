@@ -85,7 +85,7 @@ public class SentenceTextAnimation : MonoBehaviour {
 
     private void HideAllCharacters()
     {
-        for (int i = 0; i <= charTweener.CharacterCount; i++) {
+        for (int i = 0; i < charTweener.CharacterCount; i++) {
             // Near-instant tweens park every character off to the left and up, tilted 30 degrees
             // and transparent. AnimateCharactersOn tweens them back to zero.
             charTweener.DOLocalMoveX(i, -1000f, 0.01f, false);

@@ -182,51 +182,8 @@ public static class LeanTween
         tweens.RemoveAll(d => ReferenceEquals(d.owner, gameObject));
     }
 
-    // ---------- eases (Penner's curves: an "in" curve, mirrored for out and in-out) ----------
-    internal static float Ease(LeanTweenType type, float t)
-    {
-        switch (type)
-        {
-            case LeanTweenType.easeInQuad: return InQuad(t);
-            case LeanTweenType.easeOutQuad: return Out(InQuad, t);
-            case LeanTweenType.easeInOutQuad: return InOut(InQuad, t);
-            case LeanTweenType.easeInCubic: return InCubic(t);
-            case LeanTweenType.easeOutCubic: return Out(InCubic, t);
-            case LeanTweenType.easeInOutCubic: return InOut(InCubic, t);
-            case LeanTweenType.easeInSine: return InSine(t);
-            case LeanTweenType.easeOutSine: return Out(InSine, t);
-            case LeanTweenType.easeInOutSine: return InOut(InSine, t);
-            case LeanTweenType.easeInBack: return InBack(t);
-            case LeanTweenType.easeOutBack: return Out(InBack, t);
-            case LeanTweenType.easeInOutBack: return InOut(InBack, t);
-            case LeanTweenType.easeInElastic: return InElastic(t);
-            case LeanTweenType.easeOutElastic: return Out(InElastic, t);
-            case LeanTweenType.easeInOutElastic: return InOut(InElastic, t);
-            case LeanTweenType.easeInBounce: return InBounce(t);
-            case LeanTweenType.easeOutBounce: return Out(InBounce, t);
-            case LeanTweenType.easeInOutBounce: return InOut(InBounce, t);
-            default: return t;
-        }
-    }
-    static float Out(Func<float, float> f, float t) => 1f - f(1f - t);
-    static float InOut(Func<float, float> f, float t) => t < 0.5f ? f(t * 2f) / 2f : 1f - f(2f - t * 2f) / 2f;
-    static float InQuad(float t) => t * t;
-    static float InCubic(float t) => t * t * t;
-    static float InSine(float t) => 1f - (float)Math.Cos(t * Math.PI / 2);
-    static float InBack(float t) { const float s = 1.70158f; return t * t * ((s + 1f) * t - s); }
-    static float InElastic(float t)
-    {
-        if (t <= 0f || t >= 1f) return t;
-        const float p = 0.3f;
-        return -(float)(Math.Pow(2, 10 * (t - 1)) * Math.Sin((t - 1 - p / 4) * 2 * Math.PI / p));
-    }
-    static float InBounce(float t)
-    {
-        float u = 1f - t, b;   // the out-bounce of 1 - t: four falling arcs
-        if (u < 1 / 2.75f) b = 7.5625f * u * u;
-        else if (u < 2 / 2.75f) { u -= 1.5f / 2.75f; b = 7.5625f * u * u + 0.75f; }
-        else if (u < 2.5f / 2.75f) { u -= 2.25f / 2.75f; b = 7.5625f * u * u + 0.9375f; }
-        else { u -= 2.625f / 2.75f; b = 7.5625f * u * u + 0.984375f; }
-        return 1f - b;
-    }
+    // ---------- eases: the same curves as the DOTween stand-in's, by the ease's name ----------
+    internal static float Ease(LeanTweenType type, float t) =>
+        type.ToString().StartsWith("ease") && Enum.TryParse(type.ToString().Substring(4), out DG.Tweening.Ease ease)
+            ? DG.Tweening.Core.Easing.EaseManager.Evaluate(ease, t, 1f) : t;
 }

@@ -159,7 +159,10 @@ namespace TMPro
         {
             if (!enabled || color.a <= 0.01f) return null;
             string shown = ShownText();
-            return shown.Trim().Length == 0 ? null : "\"" + shown + "\"";
+            if (shown.Trim().Length == 0) return null;
+            // Highlighted runs (<mark>) are seen too.
+            var marked = GetMarkedText();
+            return "\"" + shown + "\"" + (marked.Count == 0 ? "" : " highlighted \"" + string.Join("\", \"", marked) + "\"");
         }
     }
 

@@ -180,11 +180,11 @@ namespace Bellarel.StorySign.Core.Manifest
 		}
 
 		/// <summary>
-		/// No trailing separator is added here; callers append the bundle ID directly to this path.
+		/// Ends with a separator; callers append the bundle ID directly to this path.
 		/// </summary>
 		public static string LocalStoragePath ()
 		{
-			string path = UnityEngine.Application.persistentDataPath;
+			string path = UnityEngine.Application.persistentDataPath + "/";
 			return path;
 		}
 
