@@ -37,7 +37,7 @@ namespace Example
             var root = Plain("UI_MainMenu", null);
             var menu = root.AddComponent<GM_MainMenu>();
             menu.menuType = MenuType.Main.MainMenu;
-            var canvasGo = Node("Canvas_MainMenu", root.transform, typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
+            var canvasGo = Node("Canvas_MainMenu", root.transform, typeof(Canvas));
             canvasGo.tag = "MainCanvas";
             var canvas = canvasGo.transform;
 

@@ -153,7 +153,7 @@ namespace Example
             return root;
         }
 
-        static GameObject EventSystemPrefab() => Plain("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
+        static GameObject EventSystemPrefab() => Plain("EventSystem", null, typeof(EventSystem));
 
         static GameObject AudioGroups() => Plain("AudioGroups", null, typeof(GameAudio));
 

@@ -2,8 +2,8 @@
 // finger list, and LeanFinger's state. src/Lean/Touch/LeanSnapshot.cs, the library file the project
 // carries, is compiled with src/ and needs nothing from here (a finger keeps its own frame-by-frame
 // history for SwipeDelta). There is no touch screen: the host moves a finger with the stand-in-only
-// LeanTouch.SimulateSwipe / SimulateTap, and it goes through the frames a real one would (down,
-// moves, up, then tap or swipe).
+// LeanTouch.SimulateSwipe, and it goes through the frames a real one would (down, moves, up,
+// then tap or swipe).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -117,8 +117,6 @@ namespace Lean.Touch
             }
         }
 
-        /// <summary>Stand-in only: a finger touches the point for one frame and lifts.</summary>
-        public static void SimulateTap(Vector2 at) => Perform(new List<Vector2> { at });
 
         static void Perform(List<Vector2> path)
         {

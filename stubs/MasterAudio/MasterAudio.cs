@@ -124,18 +124,8 @@ namespace DarkTonic.MasterAudio
 
         // ---------- stand-in only: what the scene's Master Audio object would define, and what tests read ----------
 
-        /// <summary>Stand-in only: puts a group on a bus, gives its sound a length in seconds (negative: the
-        /// default) and whether it loops. Groups the app plays without this are made on first use.</summary>
-        public static void DefineGroup(string name, string bus = null, float length = -1f, bool loop = false)
-        {
-            Group g = GetGroup(name);
-            g.bus = bus; g.length = length; g.loop = loop;
-        }
-
-        public static bool IsPlaying(string group) => voices.Any(v => v.group.name == group);
         public static float GroupVolume(string group) => groups.TryGetValue(group, out var g) ? g.volume : 1f;
         public static float BusVolume(string bus) => bus != null && buses.TryGetValue(bus, out float v) ? v : 1f;
-        public static IEnumerable<string> PlayedGroups => Played.Select(p => p.Group);
 
         static Group GetGroup(string name)
         {

@@ -60,8 +60,6 @@ namespace NatCamU.Core
     /// <summary>A camera of the device. FrontCamera / RearCamera are null when the device has none.</summary>
     public sealed class DeviceCamera
     {
-        /// <summary>Stand-in only: which cameras the device has (both by default).</summary>
-        public static bool HasFrontCamera = true, HasRearCamera = true;
         static DeviceCamera front, rear;
 
         public readonly bool IsFrontFacing;
@@ -71,12 +69,12 @@ namespace NatCamU.Core
 
         DeviceCamera(bool frontFacing) { IsFrontFacing = frontFacing; }
 
-        public static DeviceCamera FrontCamera => HasFrontCamera ? front ?? (front = new DeviceCamera(true)) : null;
-        public static DeviceCamera RearCamera => HasRearCamera ? rear ?? (rear = new DeviceCamera(false)) : null;
+        public static DeviceCamera FrontCamera => front ?? (front = new DeviceCamera(true));
+        public static DeviceCamera RearCamera => rear ?? (rear = new DeviceCamera(false));
 
         public static implicit operator bool(DeviceCamera camera) => camera != null;
 
-        internal static void Reset() { front = rear = null; HasFrontCamera = HasRearCamera = true; }
+        internal static void Reset() { front = rear = null; }
         public override string ToString() => IsFrontFacing ? "front camera" : "rear camera";
     }
 }

@@ -1,15 +1,11 @@
 // Stand-in for the SimpleJSON library: JSONNode with the members src/ calls (Count, this[int],
-// this[string], conversion to int and float), plus JSON.Parse / JSONNode.Parse to make nodes.
+// this[string], conversion to int and float), plus JSONNode.Parse to make nodes.
 // Parsing is done by System.Text.Json.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Json;
 
 namespace SimpleJSON {
-	public static class JSON {
-		public static JSONNode Parse(string json) { return JSONNode.Parse(json); }
-	}
-
 	public class JSONNode {
 		readonly List<string> names = new List<string>();
 		readonly List<JSONNode> items = new List<JSONNode>();

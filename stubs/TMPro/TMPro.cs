@@ -171,42 +171,12 @@ namespace TMPro
 
     /// <summary>
     /// Raises onWordSelection(word, firstCharacterIndex, length) for a word of the TMP_Text on the same
-    /// object. TextMesh Pro finds the word under the pointer; here the host or a test names it.
+    /// object. TextMesh Pro finds the word under the pointer; the stand-in has no pointer over words.
     /// </summary>
     public class TMP_TextEventHandler : MonoBehaviour
     {
-        public class WordSelectionEvent
-        {
-            readonly List<Action<string, int, int>> listeners = new List<Action<string, int, int>>();
-            public void AddListener(Action<string, int, int> call) => listeners.Add(call);
-            public void RemoveListener(Action<string, int, int> call) => listeners.Remove(call);
-            public void RemoveAllListeners() => listeners.Clear();
-            public void Invoke(string word, int firstCharacterIndex, int length) { foreach (var l in listeners.ToArray()) l(word, firstCharacterIndex, length); }
-        }
+        public class WordSelectionEvent : UnityEngine.Events.UnityEvent<string, int, int> { }
 
         public WordSelectionEvent onWordSelection = new WordSelectionEvent();
-
-        TMP_Text Text => GetComponent<TMP_Text>();
-
-        /// <summary>Stand-in only: the pointer rests on word number index (0-based). False when there is no such word or the handler is not running.</summary>
-        public bool SelectWord(int index)
-        {
-            var t = Text;
-            if (!isActiveAndEnabled || t == null || index < 0 || index >= t.textInfo.wordCount) return false;
-            var w = t.textInfo.wordInfo[index];
-            onWordSelection.Invoke(w.GetWord(), w.firstCharacterIndex, w.characterCount);
-            return true;
-        }
-
-        /// <summary>Stand-in only: the pointer rests on the first word equal to word (ignoring case).</summary>
-        public bool SelectWord(string word)
-        {
-            var t = Text;
-            if (t == null) return false;
-            var words = t.textInfo.wordInfo;
-            for (int i = 0; i < words.Length; i++)
-                if (string.Equals(words[i].GetWord(), word, StringComparison.OrdinalIgnoreCase)) return SelectWord(i);
-            return false;
-        }
     }
 }

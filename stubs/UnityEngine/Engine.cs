@@ -15,17 +15,12 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
-        public static float timeScale = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => time;
-        public static float timeSinceLevelLoad => time;
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -63,7 +58,6 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress { get; internal set; }
         public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed;
         internal void Complete()
         {
@@ -90,7 +84,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour mb, string method, float due, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour mb, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
         internal static readonly MainLoopScheduler scheduler = new MainLoopScheduler();
         internal static Scene DontDestroyScene;
@@ -330,9 +324,8 @@ namespace UnityEngine
         }
 
         // ---------- invoke ----------
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat) => invokes.Add((mb, method, Time.time + time, repeat));
+        internal static void Invoke(MonoBehaviour mb, string method, float time) => invokes.Add((mb, method, Time.time + time));
         internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => ReferenceEquals(i.mb, mb) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => ReferenceEquals(i.mb, mb) && i.method == method);
 
         static void RunInvokes()
         {
@@ -341,7 +334,6 @@ namespace UnityEngine
                 if (Time.time < inv.due - 1e-4f || !invokes.Contains(inv)) continue;
                 invokes.Remove(inv);
                 if (!inv.mb) continue;
-                if (inv.repeat > 0) invokes.Add((inv.mb, inv.method, inv.due + inv.repeat, inv.repeat));
                 CallMessage(inv.mb, inv.method);
             }
         }

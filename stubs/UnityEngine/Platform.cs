@@ -19,22 +19,14 @@ namespace UnityEngine
         public static void LogError(object message) => Host.Write("Error", message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Host.Write("Exception", exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android = 11 }
 
     public static class Application
     {
         public static string version = "1.0";
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static int targetFrameRate = 30;
         /// <summary>Setting UNITY_PERSISTENT_DATA: the folder of PlayerPrefs and saved files.</summary>
         public static string persistentDataPath
         {
@@ -51,7 +43,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability =>
             Environment.GetEnvironmentVariable("UNITY_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) => Host.Effect("open URL " + url);
-        public static void Quit() => Host.Effect("quit");
     }
 
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -64,7 +55,6 @@ namespace UnityEngine
         public static int height = 1920;
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
-        public static float dpi = 326;
     }
 
     public enum KeyCode { None = 0, Escape = 27, Space = 32, Alpha0 = 48 }
@@ -77,8 +67,6 @@ namespace UnityEngine
         public static DeviceOrientation deviceOrientation = DeviceOrientation.Portrait;
         internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetMouseButtonDown(int button) => false;
     }
 
     public static class Handheld
@@ -165,9 +153,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic;
-        public float fieldOfView = 60f;
         public float depth;
-        public int cullingMask = -1;
         public Color backgroundColor;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
@@ -176,9 +162,6 @@ namespace UnityEngine
             Engine.AllGameObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
-        public Vector3 WorldToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
@@ -187,11 +170,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute(int lines = 3) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {

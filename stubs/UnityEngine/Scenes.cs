@@ -52,7 +52,6 @@ namespace UnityEngine.SceneManagement
         static int IndexOf(string name) =>
             buildSettings.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
 
-        public static int sceneCount => loaded.Count;
         public static Scene GetActiveScene() => active;
         public static bool SetActiveScene(Scene scene)
         {

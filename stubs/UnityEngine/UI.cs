@@ -3,7 +3,6 @@
 // Host.Screen() prints.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -12,18 +11,11 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
         public virtual IntPtr GetNativeTexturePtr() => new IntPtr(GetInstanceID());
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { RGBA32 = 4, RGB24 = 3, ARGB32 = 5 }
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public void Apply() { }
     }
     public class RenderTexture : Texture
     {
@@ -46,24 +38,15 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
         public Vector3 extents => size * 0.5f;
     }
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
     public class Material : Object
     {
         public Color color = Color.white;
-        public Shader shader;
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { color = source.color; shader = source.shader; }
         public void SetFloat(string name, float value) { }
-        public void SetColor(string name, Color value) { }
         public bool SetPass(int pass) => true;
     }
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material = new Material((Shader)null);
-        public Material sharedMaterial;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
     public class SpriteRenderer : Renderer
     {
@@ -72,7 +55,6 @@ namespace UnityEngine
         public bool flipX, flipY;
         protected internal override string Describe() => enabled && sprite != null && color.a > 0 ? "[" + sprite.name + "]" : null;
     }
-    public class MeshRenderer : Renderer { }
     public class TextMesh : Component
     {
         public string text = "";
@@ -105,43 +87,12 @@ namespace UnityEngine
     }
     public class ParticleSystem : Component
     {
-        bool playing;
-        public bool isPlaying => playing;
-        public bool isStopped => !playing;
-        public bool isEmitting => playing;
-        public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule();
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { playing = true; if (withChildren) foreach (var c in GetComponentsInChildren<ParticleSystem>()) if (c != this) c.playing = true; }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { playing = false; if (withChildren) foreach (var c in GetComponentsInChildren<ParticleSystem>()) if (c != this) c.playing = false; }
-        public void Clear() { }
-        public void Emit(int count) { }
-        public void Simulate(float t) { }
-        public struct MainModule
-        {
-            readonly ParticleSystem owner;
-            internal MainModule(ParticleSystem p) { owner = p; }
-            public bool loop { get; set; }
-            public float duration { get; set; }
-            public float simulationSpeed { get; set; }
-            public MinMaxGradient startColor { get; set; }
-            public MinMaxCurve startSize { get; set; }
-            public bool playOnAwake { get; set; }
-        }
-        public struct EmissionModule { public bool enabled { get; set; } }
-        public struct MinMaxGradient
-        {
-            public Color color;
-            public MinMaxGradient(Color c) { color = c; }
-            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
-        }
-        public struct MinMaxCurve
-        {
-            public float constant;
-            public MinMaxCurve(float c) { constant = c; }
-            public static implicit operator MinMaxCurve(float c) => new MinMaxCurve(c);
-        }
+        MainModule mainModule;
+        public bool isPlaying { get; private set; }
+        public MainModule main => mainModule ?? (mainModule = new MainModule());
+        public void Play() => isPlaying = true;
+        public void Stop(bool withChildren = true) => isPlaying = false;
+        public class MainModule { public float duration { get; set; } = 1f; }
     }
 
     public class CanvasGroup : Behaviour
@@ -190,23 +141,13 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public class UnityEvent
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public class UnityEvent<T0, T1, T2>
     {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-    }
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg) { foreach (var l in listeners.ToArray()) l(arg); }
+        readonly System.Collections.Generic.List<UnityAction<T0, T1, T2>> listeners = new System.Collections.Generic.List<UnityAction<T0, T1, T2>>();
+        public void AddListener(UnityAction<T0, T1, T2> call) => listeners.Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => listeners.Remove(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var l in listeners.ToArray()) l(arg0, arg1, arg2); }
     }
 }
 
@@ -216,15 +157,9 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget = true;
-        public Material material;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
     }
     public class MaskableGraphic : Graphic { public bool maskable = true; }
-    public enum ImageType { Simple, Sliced, Tiled, Filled }
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
@@ -252,43 +187,14 @@ namespace UnityEngine.UI
         public TextAnchor alignment;
         protected internal override string Describe() => string.IsNullOrEmpty(text) || color.a <= 0.01f ? null : "\"" + text + "\"";
     }
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class RectMask2D : UIBehaviour { }
-    public class Selectable : UIBehaviour
+    public class Mask : UIBehaviour { }
+    public class Slider : UIBehaviour
     {
-        public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
-    }
-    public class Button : Selectable, IPointerClickHandler
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData) { if (interactable) onClick.Invoke(); }
-    }
-    public class Toggle : Selectable
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        bool on;
-        public bool isOn { get => on; set { if (on == value) return; on = value; onValueChanged.Invoke(on); } }
-    }
-    public class Slider : Selectable
-    {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
         float v;
-        public float value { get => v; set { float c = Mathf.Clamp(value, minValue, maxValue); if (c == v) return; v = c; onValueChanged.Invoke(v); } }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, v); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
-        protected internal override string Describe() => "(" + Mathf.RoundToInt(normalizedValue * 100) + "%)";
+        public float value { get => v; set => v = Mathf.Clamp(value, minValue, maxValue); }
     }
-    public class Scrollbar : Selectable
-    {
-        public float value, size = 0.2f;
-        public int numberOfSteps;
-    }
+    public class Scrollbar : UIBehaviour { public float value; }
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content, viewport;
@@ -305,10 +211,6 @@ namespace UnityEngine.UI
         public AspectMode aspectMode;
         public float aspectRatio = 1f;
     }
-    public class LayoutElement : UIBehaviour { public float preferredWidth = -1, preferredHeight = -1, minWidth = -1, minHeight = -1; public bool ignoreLayout; }
-    public class CanvasScaler : UIBehaviour { public Vector2 referenceResolution = new Vector2(800, 600); public float matchWidthOrHeight; }
-    public class GraphicRaycaster : UIBehaviour { }
-    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
 }
 
 namespace UnityEngine.EventSystems
@@ -346,8 +248,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject go) { currentSelectedGameObject = go; }
         public bool IsPointerOverGameObject() => false;
     }
-    public class BaseInputModule : UIBehaviour { }
-    public class StandaloneInputModule : BaseInputModule { }
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
