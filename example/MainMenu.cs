@@ -63,7 +63,7 @@ namespace Example
 
         static MenuPanel Home(Transform canvas)
         {
-            var panel = Panel("Panel_Home", canvas, "Bellarel.StorySign.HomeState", Panel.Home);
+            var panel = Panel<Bellarel.StorySign.HomeState>("Panel_Home", canvas, Panel.Home);
             var go = panel.gameObject;
 
             // The presenter: a video played in frame ranges, shown once its clip is prepared.
@@ -108,12 +108,12 @@ namespace Example
             AddToFlow(panel, "ShowPanel", In(menuButtonFade));
             Flow(go, "HideMenuButton", Out(menuButtonFade));
 
-            Set(panel, "carousel_books", carousel);
-            Set(panel, "menuPopout", popout);
-            Set(panel, "video_bookSelect", video);
-            Set(panel, "videoAnimations_menu", animations);
-            Set(panel, "videoAnimationPlayer", videoGo.GetComponent<VideoAnimationPlayer>());
-            Set(panel, "img_char_menu", presenter);
+            panel.carousel_books = carousel;
+            panel.menuPopout = popout;
+            panel.video_bookSelect = video;
+            panel.videoAnimations_menu = animations;
+            panel.videoAnimationPlayer = videoGo.GetComponent<VideoAnimationPlayer>();
+            panel.img_char_menu = presenter;
             return panel;
         }
 
@@ -121,7 +121,7 @@ namespace Example
 
         static MenuPanel Scan(Transform canvas)
         {
-            var panel = Panel("Panel_Scan", canvas, "ScanState", Panel.Scan);
+            var panel = Panel<ScanState>("Panel_Scan", canvas, Panel.Scan);
             var go = panel.gameObject;
 
             var fill = Img("Scan_Fill", go.transform, "sp_scan_fill").gameObject;
@@ -142,10 +142,10 @@ namespace Example
             AddToFlow(panel, "ShowPanel", In(homeFade));
             Flow(go, "HideHomeButton", Out(homeFade));
 
-            Set(panel, "orientationPromptAnimation", orientationPrompt);
-            Set(panel, "scanPrompt", scanPrompt);
-            Set(panel, "pfx_transition", pfx);
-            Set(panel, "canvasGroup_img_fill", fillAlpha);
+            panel.orientationPromptAnimation = orientationPrompt;
+            panel.scanPrompt = scanPrompt;
+            panel.pfx_transition = pfx;
+            panel.canvasGroup_img_fill = fillAlpha;
             return panel;
         }
 
@@ -169,7 +169,7 @@ namespace Example
         static MenuPanel Read(Transform canvas)
         {
             // ReadState brings the VideoPlayer that plays the sentence videos.
-            var panel = Panel("Panel_Read", canvas, "ReadState", Panel.Read);
+            var panel = Panel<ReadState>("Panel_Read", canvas, Panel.Read);
             var go = panel.gameObject;
 
             var bg = Img("BG_Turquoise", go.transform, "sp_bg_turquoise").gameObject;
@@ -237,20 +237,20 @@ namespace Example
             Flow(go, "ShowPause", In(Pop(pauseReplay)));
             Flow(go, "HidePause", Out(Pop(pauseReplay)));
 
-            Set(panel, "label_sentence", sentenceGo.GetComponent<TextMeshProUGUI>());
-            Set(panel, "Words", new Text[0]);
-            Set(panel, "video_wave", wavePlayer);
-            Set(panel, "img_videoPlayback", playback);
-            Set(panel, "rect_video_wave", (RectTransform)wave.transform);
-            Set(panel, "pauseScreen", pause);
-            Set(panel, "textHighlighting", sentenceGo.GetComponent<TextHighlighting>());
-            Set(panel, "groupAlpha_video", videoAlpha);
-            Set(panel, "canvasGroup_video_wave", waveAlpha);
-            Set(panel, "canvasGroupAlpha_bg_turq", bgAlpha);
-            Set(panel, "sentenceTextAnimation", sentenceGo.GetComponent<SentenceTextAnimation>());
-            Set(panel, "canvasGroup_actionButtons", actionButtons);
-            Set(panel, "pfx_finish", pfxFinish);
-            Set(panel, "canvasGroup_buttons", buttonsGroup);
+            panel.label_sentence = sentenceGo.GetComponent<TextMeshProUGUI>();
+            panel.Words = new Text[0];
+            panel.video_wave = wavePlayer;
+            panel.img_videoPlayback = playback;
+            panel.rect_video_wave = (RectTransform)wave.transform;
+            panel.pauseScreen = pause;
+            panel.textHighlighting = sentenceGo.GetComponent<TextHighlighting>();
+            panel.groupAlpha_video = videoAlpha;
+            panel.canvasGroup_video_wave = waveAlpha;
+            panel.canvasGroupAlpha_bg_turq = bgAlpha;
+            panel.sentenceTextAnimation = sentenceGo.GetComponent<SentenceTextAnimation>();
+            panel.canvasGroup_actionButtons = actionButtons;
+            panel.pfx_finish = pfxFinish;
+            panel.canvasGroup_buttons = buttonsGroup;
             return panel;
         }
 
@@ -266,7 +266,7 @@ namespace Example
 
         static MenuPanel HowToPlay(Transform canvas)
         {
-            var panel = Panel("Panel_HowToPlay", canvas, "Bellarel.StorySign.HowToPlayState", Panel.HowToPlay);
+            var panel = Panel<Bellarel.StorySign.HowToPlayState>("Panel_HowToPlay", canvas, Panel.HowToPlay);
             var steps = new List<CanvasGroupAlpha>();
             var art = new[] { "sp_help_book", "sp_help_phone", "sp_help_video" };
             var copy = new[] { APPCOPY.label_instruction_1, APPCOPY.label_instruction_2, APPCOPY.label_instruction_3 };
@@ -278,7 +278,7 @@ namespace Example
                 Copy("Label", step.transform, copy[i]);
                 steps.Add(step.AddComponent<CanvasGroupAlpha>());
             }
-            Set(panel, "groups", steps);
+            panel.groups = steps;
             return panel;
         }
 
@@ -286,7 +286,7 @@ namespace Example
 
         static MenuPanel Finished(Transform canvas, MenuPanel read)
         {
-            var panel = Panel("Panel_Finished", canvas, "Bellarel.StorySign.FinishedState", Panel.Finished);
+            var panel = Panel<Bellarel.StorySign.FinishedState>("Panel_Finished", canvas, Panel.Finished);
             Img("Image_Finished", panel.transform, "sp_finished_star");
             var again = Button("Button_ReadAgain", panel.transform, "icon_read_again", Send(read.gameObject, "RestartCurrentBookFromTitle"))
                 .Labelled(APPCOPY.label_restart);
@@ -298,7 +298,7 @@ namespace Example
                 groups.Add(Group(b, 0f));
                 AddToFlow(panel, "ShowPanel", In(Popper(b)));
             }
-            Set(panel, "canvasGroup_buttons", groups);
+            panel.canvasGroup_buttons = groups;
             return panel;
         }
 
@@ -306,7 +306,7 @@ namespace Example
 
         static MenuPanel Settings(Transform canvas)
         {
-            var panel = Panel("Panel_Settings", canvas, "SettingsState", Panel.Settings);
+            var panel = Panel<SettingsState>("Panel_Settings", canvas, Panel.Settings);
             var t = panel.transform;
 
             var sound = Toggle<Button_ToggleSound>("Button_Sound", t, APPCOPY.label_sound);
@@ -324,9 +324,9 @@ namespace Example
                 groups.Add(Group(b, 1f));
                 AddToFlow(panel, "ShowPanel", In(Popper(b)));
             }
-            Set(panel, "button_sound", sound);
-            Set(panel, "buton_data", data);
-            Set(panel, "canvasGroup_buttons", groups);
+            panel.button_sound = sound;
+            panel.buton_data = data;
+            panel.canvasGroup_buttons = groups;
             return panel;
         }
 
@@ -351,24 +351,24 @@ namespace Example
 
         static MenuPanel About(Transform canvas)
         {
-            var panel = Panel("Panel_About", canvas, "AboutState", Panel.About);
+            var panel = Panel<AboutState>("Panel_About", canvas, Panel.About);
             var t = panel.transform;
             var bda = Img("Logo_BDA", t, "sp_logo_bda").gameObject;
             var deafAustralia = Img("Logo_DeafAustralia", t, "sp_logo_deafaustralia").gameObject;
             var copy = Label("Label_About", t);
             var donate = Button("Button_Donate", t, "icon_donate", Send(panel.gameObject, "OpenDonatePage")).Labelled(APPCOPY.label_button_donate);
             Button("Button_Done", t, "icon_done", GoTo(Panel.Home)).Labelled(APPCOPY.label_home);
-            Set(panel, "copy_about", copy);
-            Set(panel, "button_donate", donate);
-            Set(panel, "rect_abouttext", (RectTransform)copy.transform);
-            Set(panel, "logo_bda", bda);
-            Set(panel, "logo_deafAustralia", deafAustralia);
+            panel.copy_about = copy;
+            panel.button_donate = donate;
+            panel.rect_abouttext = (RectTransform)copy.transform;
+            panel.logo_bda = bda;
+            panel.logo_deafAustralia = deafAustralia;
             return panel;
         }
 
         static MenuPanel Help(Transform canvas)
         {
-            var panel = Panel("Panel_Help", canvas, "Bellarel.StorySign.HelpState", Panel.Help);
+            var panel = Panel<Bellarel.StorySign.HelpState>("Panel_Help", canvas, Panel.Help);
             var t = panel.transform;
             Copy("Label_Title", t, APPCOPY.label_help);
             Copy("Label_Step1", t, APPCOPY.label_instruction_1);
@@ -385,7 +385,7 @@ namespace Example
 
         static MenuPanel ChangeLanguage(Transform canvas)
         {
-            var panel = Panel("Panel_ChangeLanguage", canvas, "Bellarel.StorySign.PanelChangeLanguage", Panel.ChangeLanguage);
+            var panel = Panel<Bellarel.StorySign.PanelChangeLanguage>("Panel_ChangeLanguage", canvas, Panel.ChangeLanguage);
             var t = panel.transform;
             Copy("Label_Title", t, APPCOPY.label_select_language_title);
             foreach (var (id, label) in Languages)
@@ -403,7 +403,7 @@ namespace Example
             confirm.stateToSet = Manifest.Confirmations.Confirm;
             var cancel = GameButton<Button_ConfirmLanguage>("Button_CancelLanguage", t, "icon_cancel").Labelled(APPCOPY.label_cancel);
             cancel.stateToSet = Manifest.Confirmations.Cancel;
-            Set(panel, "btn_cancel", cancel.gameObject);
+            panel.btn_cancel = cancel.gameObject;
             return panel;
         }
 
@@ -411,14 +411,14 @@ namespace Example
 
         static MenuPanel Updating(Transform canvas)
         {
-            var panel = Panel("Panel_Updating", canvas, "UpdateState", Panel.Updating);
+            var panel = Panel<UpdateState>("Panel_Updating", canvas, Panel.Updating);
             panel.isPrimaryPanel = true;
             panel.shouldAnimateOnStart = true;
             var t = panel.transform;
-            Set(panel, "icon_update", Img("Icon_Update", t, "icon_update").gameObject);
-            Set(panel, "label_updateState", Label("Label_UpdateState", t));
-            Set(panel, "label_progress", Label("Label_Progress", t));
-            Set(panel, "label_download", Label("Label_Download", t));
+            panel.icon_update = Img("Icon_Update", t, "icon_update").gameObject;
+            panel.label_updateState = Label("Label_UpdateState", t);
+            panel.label_progress = Label("Label_Progress", t);
+            panel.label_download = Label("Label_Download", t);
             return panel;
         }
 
@@ -426,17 +426,17 @@ namespace Example
 
         static MenuPanel Privacy(Transform canvas)
         {
-            var panel = Panel("Panel_PrivacyPolicy", canvas, "PrivacyPanel", Panel.PrivacyPanel);
-            Set(panel, "copy_privacy_policy", Label("Label_PrivacyPolicy", panel.transform));
+            var panel = Panel<PrivacyPanel>("Panel_PrivacyPolicy", canvas, Panel.PrivacyPanel);
+            panel.copy_privacy_policy = Label("Label_PrivacyPolicy", panel.transform);
             Button("Button_Done", panel.transform, "icon_done", GoTo(Panel.Settings)).Labelled(APPCOPY.label_ok);
             return panel;
         }
 
         static MenuPanel PrivacyStart(Transform canvas, GameMenu menu)
         {
-            var panel = Panel("Panel_PrivacyPolicyStart", canvas, "PrivacyPanelStart", Panel.PrivacyPanelStart);
-            Set(panel, "copy_privacy_policy", Label("Label_PrivacyPolicy", panel.transform));
-            Set(panel, "gameMenu", menu);
+            var panel = Panel<PrivacyPanelStart>("Panel_PrivacyPolicyStart", canvas, Panel.PrivacyPanelStart);
+            panel.copy_privacy_policy = Label("Label_PrivacyPolicy", panel.transform);
+            panel.gameMenu = menu;
             Button("Button_Continue", panel.transform, "icon_done", Send(panel.gameObject, "showOptIn")).Labelled(APPCOPY.label_ok);
             return panel;
         }
