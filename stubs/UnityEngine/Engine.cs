@@ -101,11 +101,10 @@ namespace UnityEngine
             foreach (var go in objects.ToList()) DestroyNow(go);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); deferred.Clear();
             scheduler.Clear();
-            FrameUpdateReset();
+            FrameUpdate = null;
             deferDepth = 0;
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
         }
-        static void FrameUpdateReset() => FrameUpdate = null;
         internal static void OnFrame(Action a) { FrameUpdate -= a; FrameUpdate += a; }
 
         internal static IEnumerable<GameObject> AllGameObjects() => objects.Where(g => !g.destroyed && !Host.IsAsset(g)).ToList();
