@@ -11,6 +11,7 @@ namespace GameFramework.Core.Controllers
     public class InputController : MonoBehaviour
     {
         private bool dragging;
+        private Lean.Touch.LeanFinger draggingFinger;
         private float dragScreenPCTThreshold = 25;
         public float dragThreshold = 20;
         private float overUIThresholdMultiplier = 2.5f;
@@ -48,6 +49,7 @@ namespace GameFramework.Core.Controllers
             {
                 Dragging(lf);
                 dragging = true;
+                draggingFinger = lf;
             }
         }
 
@@ -59,7 +61,7 @@ namespace GameFramework.Core.Controllers
         {
             // A finger lift that ends a drag is swallowed and clears the flag, so FingerUp never
             // fires for a drag.
-            if (dragging == true)
+            if (dragging == true && lf == draggingFinger)
             {
                 dragging = false;
                 return;
