@@ -672,6 +672,7 @@ namespace GameFramework.PlayerInput
                     break;
                 case InputPhase.Down:
                     InteractionDown();
+                    SetNewPhase(InputPhase.Down);
                     break;
             }
         }
