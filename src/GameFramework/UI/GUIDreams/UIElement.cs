@@ -378,8 +378,7 @@ namespace GameFramework.UI.GUIDreams
 		{
 			listEdit = true;
 			AnimationData animEvent = new AnimationData();
-			// Takes its default duration from the up animation rather than the highlight one.
-			animEvent.time = animateOnUp.defaultTime;
+			animEvent.time = animatehighlight.defaultTime;
 			animatehighlight.elementAnimation.Insert(pos, animEvent);
 		}
 
@@ -515,11 +514,9 @@ namespace GameFramework.UI.GUIDreams
 				{
 					timeElapsed += a.time;
 				}
-
-				// Written inside the loop, so an empty list leaves the previous total unchanged
-				// rather than resetting it to zero.
-				animationEvent.totalPlaybackTime = timeElapsed;
 			}
+
+			animationEvent.totalPlaybackTime = timeElapsed;
 		}
         
 		#region ANIMATION METHODS
