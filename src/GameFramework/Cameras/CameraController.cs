@@ -55,6 +55,12 @@ namespace GameFramework.Cameras
 
 		private void Awake ()
 		{
+			if (instance != null && instance != this)
+			{
+				Destroy (this.gameObject);
+				return;
+			}
+
 			instance = this;
 			DontDestroyOnLoad (this.gameObject);
 		}
