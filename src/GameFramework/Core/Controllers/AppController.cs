@@ -235,7 +235,7 @@ namespace GameFramework.Core.Controllers {
                         loadingState = LoadingState.CreatingLoader;
                     }
 
-                    if (LoadingStarted != null)
+                    if (LoadingStarted != null && loadingController != null)
                         LoadingStarted ();
                     break;
 
