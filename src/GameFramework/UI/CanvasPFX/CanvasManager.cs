@@ -38,6 +38,10 @@ namespace GameFramework.UI.CanvasPFX
                 GetCanvas();
             }
         }
+        private void OnDestroy()
+        {
+            Core.Controllers.AppController.LoadingComplete -= GetCanvas;
+        }
         private void GetCanvas()
         {
             // Needs an active object tagged "MainCanvas"; without one, mainCanvas stays null and
