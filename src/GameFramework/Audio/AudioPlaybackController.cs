@@ -138,6 +138,7 @@ namespace GameFramework.Audio
 		{
 			// The sound starts first so the group fade has a playing voice to raise to full
 			// volume.
+			MasterAudio.SetGroupVolume (groupName, 0f);
 			MasterAudio.PlaySound (groupName);
 			MasterAudio.FadeSoundGroupToVolume (groupName, 1f, t);
 		}
