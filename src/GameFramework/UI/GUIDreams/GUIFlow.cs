@@ -108,8 +108,8 @@ namespace GameFramework.UI.GUIDreams
 		public void AddNewFLowEvent()
 		{
 			listEdit = true;
-			Flow f = new Flow();
-			flowChart.Add(f);
+			FlowEvent f = new FlowEvent();
+			flowChart[0].newEvent.Add(f);
 		}
 		
 		public void AddNewFLowEvent(int pos)
@@ -199,8 +199,7 @@ namespace GameFramework.UI.GUIDreams
 
         public void PlayFlowFromEditor(int pos)
         {
-            string flowName = flowChart[pos].flowName;
-            PlayFlow(flowName);
+            PlayFlow(pos);
 
         }
 
