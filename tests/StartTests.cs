@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using Example;
 using GameFramework.Menus;
+using GameFramework.PlayerInput;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -34,6 +36,7 @@ public class StartTests
     public void LaterLaunchShowsHomeWithABookPanelPerBook()
     {
         string data = App.LaunchToHome();
+        Host.PressKey(KeyCode.Alpha0);
         App.Launch(data);
         Assert.True(Host.WaitUntil(() => App.Shown("Button_Book"), 30), App.Screen);
 
@@ -43,6 +46,23 @@ public class StartTests
         Assert.Contains("The Sleepy Mole", App.Screen);
         Assert.DoesNotContain("Choose your sign language", App.Screen);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AQuickTapOnAClickOnlyButtonAndARemovedButtonStillSendTheirUpEvents()
+    {
+        App.Launch();
+        App.WaitForScreen("Choose your sign language");
+        var confirm = Commands.FindTarget("Button_ConfirmLanguage").GetComponent<UIInputObject>();
+        confirm.upEventsAndReset.ignoreIfNotEligibleForClick = true;
+        App.Tap("Button_ConfirmLanguage");
+        Assert.True(Host.WaitUntil(() => App.Shown("Button_Agree"), 5), App.Screen);
+
+        var agree = Commands.FindTarget("Button_Agree");
+        agree.GetComponent<UIInputObject>().SetNewReleaseAction(UIInputObject.ReleaseAction.Remove);
+        App.Tap("Button_Agree");
+        Assert.True(Host.WaitUntil(() => App.Shown("Button_Book"), 60), App.Screen);
+        Assert.False(agree);
     }
 
     [Fact]

@@ -16,7 +16,10 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => time;
+        public static float unscaledTime => time;
+        /// <summary>Counts from the player's start, which takes StartupSeconds before the first frame (where time is 0).</summary>
+        public static float realtimeSinceStartup => StartupSeconds + time;
+        internal const float StartupSeconds = 1f;
     }
 
     public class YieldInstruction { }

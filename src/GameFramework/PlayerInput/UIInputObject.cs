@@ -468,11 +468,11 @@ namespace GameFramework.PlayerInput
                     Release();
                     break;
                 case ReleaseAction.Remove:
-                    // Destroy takes effect at the end of the frame, so the Up events below still
-                    // start on this object. Its coroutines and any pending reset stop once it is
-                    // gone.
-                    Destroy(thisTransform.gameObject);
+                    // The object is destroyed only once the Up events' delays have run, so their
+                    // messages are still sent; until then it takes no more input.
+                    StartCoroutine(DestroyAfterUpEvents());
                     SetNewPhase(InputPhase.Up);
+                    isActive = false;
                     Release();
                     break;
                 case ReleaseAction.ReturnToOriginalPos:
@@ -498,6 +498,19 @@ namespace GameFramework.PlayerInput
                 case ReleaseAction.WaitForMessage:
                     break;
             }
+        }
+
+        /// <summary>
+        /// Waits the same delays as the Up events, started in the same frame, then one frame more.
+        /// </summary>
+        private IEnumerator DestroyAfterUpEvents()
+        {
+            foreach (var pm in upEventsAndReset.phaseMessage)
+            {
+                yield return new WaitForSeconds(pm.eventDelay);
+            }
+            yield return null;
+            Destroy(thisTransform.gameObject);
         }
 
         /// <summary>
@@ -736,7 +749,7 @@ namespace GameFramework.PlayerInput
             // after the press counts as a hold and fires nothing. This check reads the Up list's
             // flag for every release.
             if (upEventsAndReset.ignoreIfNotEligibleForClick &&
-                (Time.realtimeSinceStartup - eventData.clickTime > tapWindowTime))
+                (Time.unscaledTime - eventData.clickTime > tapWindowTime))
             {
                 return;
             }

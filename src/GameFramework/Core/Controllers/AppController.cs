@@ -614,8 +614,8 @@ namespace GameFramework.Core.Controllers {
         }
 
         void Update () {
-            // Pressing the 0 key wipes all PlayerPrefs.
-            if (Input.GetKeyUp (KeyCode.Alpha0)) {
+            // In the editor and development builds, pressing the 0 key wipes all PlayerPrefs.
+            if (Debug.isDebugBuild && Input.GetKeyUp (KeyCode.Alpha0)) {
                 PlayerPrefs.DeleteAll ();
             }
         }
