@@ -148,6 +148,9 @@ public class BookTests
         App.Tap("Button_Bookmark");
         App.WaitForScreen("Label_Info_BookName: \"The Sleepy Mole\"");
         App.WaitForScreen("Label_Info_Author: \"Ada Finch\"");
+        App.Tap("Button_Book");
+        Host.Wait(2f);
+        Assert.True(App.Shown("Button_Delete"), App.Screen);
         App.Tap("Button_Delete");
         App.WaitForScreen("Label_PopupMain: \"Delete this book?\"");
         Assert.True(File.Exists(saved));

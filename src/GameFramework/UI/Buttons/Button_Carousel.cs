@@ -43,6 +43,7 @@ namespace GameFramework.UI.Buttons
         public override void Awake()
         {
             base.Awake();
+            uIElement = ThisGUIElement();
             inputObject = GetComponent<GameFramework.PlayerInput.UIInputObject>();
             bookPanel = parentPanel as CarouselPanel_Book;
         }
@@ -139,9 +140,9 @@ namespace GameFramework.UI.Buttons
             switch (bookPanel.bookState) 
             {
                 case BookState.Available:
-                    // Inside the Available case this comparison never holds, so selection always
-                    // proceeds.
-                    if (bookPanel.bookState.Equals(BookState.ViewBookInfo))
+                    // The status display, not the panel, is in ViewBookInfo while the book's info
+                    // is shown; the book is not selected then.
+                    if (bookPanel.bookStatusDisplay.currentState.Equals(BookState.ViewBookInfo))
                     {
                         return;
                     }
