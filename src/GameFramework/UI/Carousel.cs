@@ -84,6 +84,11 @@ namespace GameFramework.UI
             AssetBundleController.UpdateCheckCompleted += ContentUpdateComplete;
         }
 
+        private void OnDestroy()
+        {
+            AssetBundleController.UpdateCheckCompleted -= ContentUpdateComplete;
+        }
+
         #endregion
         #region Carousel Setup
 

@@ -49,7 +49,7 @@ namespace GameFramework.Core.Controllers
 
         public IEnumerator ShowTransition(Transitions.Name transitionType)
         {
-            // Only one transition scene is loaded; repeat calls while loading or after load do
+            // Only one transition scene is loaded; repeat calls while it is loading or loaded do
             // nothing.
             if (transitionLoaded == false && currentState != CurrentState.LoadingTransition)
             {
@@ -127,11 +127,12 @@ namespace GameFramework.Core.Controllers
             {
                 currentState = CurrentState.Complete;
                 AppController.Instance.SetNewLoadingState(AppController.LoadingState.ReadyToPlay);
-                // Cleared here so the next load plays its in-animation again.
+                // Cleared here so the next load loads its transition and plays its in-animation
+                // again.
                 animationStarted = false;
-                // This unload name is not lower-cased, unlike the name used when the scene was
-                // loaded.
-                SceneManager.UnloadSceneAsync("LT_" + activeTransitionType.ToString());
+                transitionLoaded = false;
+                // Lower-cased as when the scene was loaded.
+                SceneManager.UnloadSceneAsync("LT_" + activeTransitionType.ToString().ToLower());
                 SceneManager.UnloadSceneAsync("gs_loading");
             }
         }

@@ -70,7 +70,7 @@ namespace GameFramework.UI.CanvasPFX
 
             if (mainCanvas != null)
             {
-                go.transform.SetParent(mainCanvas.transform);
+                go.transform.SetParent(mainCanvas.transform, false);
             }
             else
             {
@@ -87,7 +87,7 @@ namespace GameFramework.UI.CanvasPFX
             if (mainCanvas != null)
             {
                 // Does nothing when no main canvas has been found.
-                t.SetParent(mainCanvas.transform);
+                t.SetParent(mainCanvas.transform, false);
             }
 
         }

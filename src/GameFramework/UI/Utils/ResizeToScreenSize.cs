@@ -39,10 +39,9 @@ namespace GameFramework.UI.Utils
             float width = sr.sprite.bounds.size.x;
             float height = sr.sprite.bounds.size.y;
 
-            // The custom size option always uses a height of 10 world units;
-            // customOrthographicSize is never read. For example, orthographic size 5 gives 10
-            // units.
-            var worldScreenHeight = !useCustomOrthographicSize ? MenusController.Instance.ReturnCanvasCamera().orthographicSize * 2.0f : 10.0f;
+            // The height is twice the canvas camera's or the custom orthographic size. For example,
+            // orthographic size 5 gives 10 units.
+            var worldScreenHeight = !useCustomOrthographicSize ? MenusController.Instance.ReturnCanvasCamera().orthographicSize * 2.0f : customOrthographicSize * 2.0f;
             // For example, height 10 units on a 1920 × 1080 screen gives 10 / 1080 × 1920 ≈ 17.8
             // units wide, or ≈ 26.7 units with a multiplier of 1.5.
             var worldScreenWidth = (worldScreenHeight / Screen.height * (!extendWidth ? Screen.width : Screen.width * extendMultiplier));

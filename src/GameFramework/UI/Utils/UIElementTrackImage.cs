@@ -44,13 +44,13 @@ namespace GameFramework.UI.Utils
         }
 
         /// <summary>
-        /// Translate moves by the given vector, so repeated calls keep shifting the object rather
-        /// than placing it at the target. pfxCamera and canvasRect are not used here.
+        /// Places the object at the target plus the offsets, keeping its own z. pfxCamera and
+        /// canvasRect are not used here.
         /// </summary>
         public void SetPos()
         {
             float newYPosition = target.position.y + offsets.y;
-            thisTransform.Translate(new Vector3(target.position.x + offsets.x, newYPosition, 0.0f));
+            thisTransform.position = new Vector3(target.position.x + offsets.x, newYPosition, thisTransform.position.z);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace GameFramework.UI.Utils
 {
     /// <summary>
     /// Keeps this RectTransform on a scene sprite. It copies the sprite's world position into
-    /// localPosition and, with scale tracking on, sizes the element to the sprite's texture rect.
+    /// its own and, with scale tracking on, sizes the element to the sprite's texture rect.
     /// </summary>
     public class UIElementTrackSprite : MonoBehaviour
     {
@@ -64,7 +64,7 @@ namespace GameFramework.UI.Utils
 
 
 
-        void OnEable()
+        void OnEnable()
         {
             SetPos();
 
@@ -106,9 +106,9 @@ namespace GameFramework.UI.Utils
 
             if (refSprite != null)
             {
-                // The world position is written unconverted as a local position, so it lines up
-                // only where the parent's local space matches world units.
-                thisTransform.localPosition = refSpriteTransform.position;
+                // The sprite's world position is written as this element's world position, so the
+                // parent's space does not matter.
+                thisTransform.position = refSpriteTransform.position;
             }
             else
             {
