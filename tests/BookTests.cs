@@ -37,6 +37,12 @@ public class BookTests
     static CarouselPanel_Book Book(string id) => Host.Objects.Select(g => g.GetComponent<CarouselPanel_Book>())
         .First(p => p != null && p.gameObject.activeInHierarchy && p.bookData != null && p.bookData.ID == id);
 
+    /// <summary>Whether the display is still among the handlers of the download events it tracks.</summary>
+    static bool Tracking(Bellarel.StorySign.BookStatusDisplay display) =>
+        new[] { (typeof(AppContent), "BundleDownloadComplete"), (typeof(GetFirebaseData), "UpdateDownloadProgress"), (typeof(AppContent), "DownloadBundleError"), (typeof(GetFirebaseData), "DownloadFail") }
+            .Select(e => (Delegate)e.Item1.GetField(e.Item2, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
+            .Any(d => d != null && d.GetInvocationList().Any(h => ReferenceEquals(h.Target, display)));
+
     static List<LocalAssetBundle> Records() => DataController.Instance.LoadDownloadedAssetBundles().bundleData;
 
     static void WaitForHome()
@@ -158,6 +164,14 @@ public class BookTests
         Host.Wait(1f);
         Assert.True(Host.Visible(book.bookStatusDisplay.label_download.gameObject), App.Screen);
         Assert.Empty(Host.Errors);
+
+        // A display destroyed (here by a new start of the app) while its download runs follows it no more.
+        var display = book.bookStatusDisplay;
+        tap = book.rect_book_container.gameObject;
+        Assert.True(Host.WaitUntil(() => Host.Tappable(tap), 10) && Host.Tap(tap));
+        Assert.True(Host.WaitUntil(() => Tracking(display), 1));
+        App.Launch(data, "FIREBASE_STORAGE_FOLDER=" + storage);
+        Assert.False(Tracking(display), "a destroyed display still follows its download");
     }
 
     [Fact]
@@ -174,6 +188,7 @@ public class BookTests
         App.Tap("Button_Book");
         App.WaitForScreen("Label_PopupMain: \"The book could not be downloaded.\"");
         Assert.Equal(Manifest.BookState.NotAvailable, book.bookState);
+        Assert.False(Tracking(book.bookStatusDisplay), "the display still follows the failed download");
 
         foreach (var name in new[] { "sleepymole-en", "sleepymole-en.manifest" })
             File.Move(Path.Combine(aside, name), BookData(storage, name));
@@ -181,6 +196,7 @@ public class BookTests
         Assert.True(Host.WaitUntil(() => book.bookState == Manifest.BookState.Available, 10), App.Screen);
         Assert.True(File.Exists(Path.Combine(data, "sleepymole-en")));
         Assert.Contains(Records(), r => r.bundleID == "sleepymole-en");
+        Assert.False(Tracking(book.bookStatusDisplay), "the display still follows the finished download");
     }
 
     [Fact]

@@ -70,8 +70,10 @@ namespace Bellarel.StorySign
             thisRectTransform = this.GetComponent<RectTransform>();
             cg = this.GetComponent<CanvasGroup>();
             bookPanel = this.GetComponentInParent<CarouselPanel_Book>();
-            // Subscribed in Awake but removed in OnDisable, so after a disable and re-enable this
-            // handler stays unsubscribed.
+        }
+
+        void OnEnable()
+        {
             Carousel_Books.BookHasBeenSelected += BookSelected;
         }
 
@@ -121,15 +123,29 @@ namespace Bellarel.StorySign
             downloadID = id;
             img_download_status.fillAmount = 0;
             // These static events keep this object alive until StopTrackBookDownload runs, which
-            // happens only when a matching download completes.
+            // happens when a matching download completes or fails, or the display is destroyed;
+            // an earlier tracking is stopped first so handlers are not added twice.
+            StopTrackBookDownload();
             GetFirebaseData.UpdateDownloadProgress += DownloadProgressUpdate;
             AppContent.BundleDownloadComplete += BundleDownloadComplete;
+            GetFirebaseData.DownloadFail += BundleDownloadFailed;
+            AppContent.DownloadBundleError += BundleDownloadFailed;
         }
 
         void StopTrackBookDownload()
         {
             GetFirebaseData.UpdateDownloadProgress -= DownloadProgressUpdate;
             AppContent.BundleDownloadComplete -= BundleDownloadComplete;
+            GetFirebaseData.DownloadFail -= BundleDownloadFailed;
+            AppContent.DownloadBundleError -= BundleDownloadFailed;
+        }
+
+        void BundleDownloadFailed(string bundleID)
+        {
+            if (bundleID.Equals(downloadID))
+            {
+                StopTrackBookDownload();
+            }
         }
 
         void BundleDownloadComplete(string bundleID, string crc, string path, Manifest.BundleType bt)
@@ -303,8 +319,7 @@ namespace Bellarel.StorySign
         void ResetBookMarkIconRotation()
         {
             LeanTween.cancel(icon_bookmark.gameObject);
-            // All four components are zero here, not Quaternion.identity.
-            icon_bookmark.rectTransform.localRotation = new Quaternion(0, 0, 0, 0);
+            icon_bookmark.rectTransform.localRotation = Quaternion.identity;
         }
 
         public void SetStatusSize(float width, float height)
@@ -369,6 +384,11 @@ namespace Bellarel.StorySign
         void OnDisable()
         {
             Carousel_Books.BookHasBeenSelected -= BookSelected;
+        }
+
+        void OnDestroy()
+        {
+            StopTrackBookDownload();
         }
     }
 }
