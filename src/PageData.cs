@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using VoxelBusters.RuntimeSerialization;
 
 [System.Serializable]
@@ -58,7 +59,7 @@ public sealed class PageData {
         var pageIDString = Bellarel.Utils.ContentFormatter.ReturnFormattedString(data.GetField("PageID").ToString());
         // A failed parse leaves pageID at zero, and the error is only logged when
         // ShowBookDataErrorsInConsole is on.
-        if (!float.TryParse(pageIDString, out pageID) && AppContent.Instance.ShowBookDataErrorsInConsole) {
+        if (!float.TryParse(pageIDString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pageID) && AppContent.Instance.ShowBookDataErrorsInConsole) {
             Debug.LogError("A PageID is either empty or not a number for Book: " + bookID + ". Check the book database. " + data.ToString());
         }
         videoId = Bellarel.Utils.ContentFormatter.ReturnFormattedString(data.GetField("videoID").ToString());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -170,6 +171,27 @@ public class ReadingTests
         WaitFor(() => Scanning, "the scan");
         Assert.Null(Sentence);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void PageIDsWithADotAreReadOnADeviceWhoseLocaleUsesADecimalComma()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+        try
+        {
+            OpenBook();
+            ToScan();
+            ScanTo(Page1, Page1);
+            WaitForButtons();
+            App.Tap("Button_Next");
+            WaitForSentence(Page1_1);
+            Assert.Empty(Host.Errors);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

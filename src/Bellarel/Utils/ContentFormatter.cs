@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace Bellarel.Utils
 {
@@ -66,8 +67,8 @@ namespace Bellarel.Utils
             string[] parity = System.Text.RegularExpressions.Regex.Split(s, "([-+]?[0-9]*\\.?[0-9]+)");
             float[] floats = new float[2];
 
-            floats[0] = float.Parse(parity[1]); // x
-            floats[1] = float.Parse(parity[3]); // y
+            floats[0] = float.Parse(parity[1], CultureInfo.InvariantCulture); // x
+            floats[1] = float.Parse(parity[3], CultureInfo.InvariantCulture); // y
 
             Vector2 returnedVector = new Vector2();
             returnedVector.x = floats[0];
