@@ -27,6 +27,7 @@ namespace Bellarel.StorySign
 
         bool characterAnimatedOut = false;
         bool menuVideoLoaded = false;
+        bool introLeftToVideoPrepare = false;
 
         public GameObject img_char_menu;
         private bool panelShowCompleted = false;
@@ -79,16 +80,21 @@ namespace Bellarel.StorySign
             CheckAndUpdateCarouselSizes();
 
             // Only plays the skid-in when the character left through JumpOut (OpenBook) or has not
-            // yet appeared.
+            // yet appeared; on the show that loaded the menu video, WaitForVideoPrepareComplete
+            // plays SkidIn and Wave instead.
             if (!characterOnScreen)
             {
                 videoAnimationPlayer.SetVideoFrame(0);
                 AudioPlaybackController.Instance.Play(Manifest.AUDIO.CharacterSkid.ToString());
-                videoAnimationPlayer.PlayVideoAnimation(videoAnimations_menu.AnimationData(Manifest.Animations.SkidIn));
-                videoAnimationPlayer.PlayVideoAnimation(videoAnimations_menu.AnimationData(Manifest.Animations.Wave));
+                if (!introLeftToVideoPrepare)
+                {
+                    videoAnimationPlayer.PlayVideoAnimation(videoAnimations_menu.AnimationData(Manifest.Animations.SkidIn));
+                    videoAnimationPlayer.PlayVideoAnimation(videoAnimations_menu.AnimationData(Manifest.Animations.Wave));
+                }
 
                 characterOnScreen = true;
             }
+            introLeftToVideoPrepare = false;
 
             base.OnShowComplete();
         }
@@ -146,6 +152,7 @@ namespace Bellarel.StorySign
             video_bookSelect.Prepare();
 
             menuVideoLoaded = true;
+            introLeftToVideoPrepare = true;
 
             StartCoroutine(WaitForVideoPrepareComplete());
         }
@@ -268,9 +275,7 @@ namespace Bellarel.StorySign
                     yield return new WaitForEndOfFrame();
                 }
             }
-            // The base coroutine's result is not yielded, so the base hide steps do not run from
-            // here.
-            base.BeforePanelHide();
+            yield return base.BeforePanelHide();
         }
 
         void AnimationLoopPointReached(Manifest.Animations animName)
