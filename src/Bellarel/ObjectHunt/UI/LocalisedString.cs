@@ -64,13 +64,14 @@ namespace Bellarel.ObjectHunt.UI
 
             label.text = AppContent.Instance.ReturnLocalisedString(labelType);
            
-            // Copies the other label's size limits and turns on auto sizing so both labels match.
-            // textToMatchSizeWith must be set when this is on.
+            // Copies the other label's size limits and font size, with auto sizing off so the
+            // copied size is kept and both labels match. textToMatchSizeWith must be set when this
+            // is on.
             if(matchSizeOfOtherText)
             {
                 label.fontSizeMax = textToMatchSizeWith.fontSizeMax;
                 label.fontSizeMin = textToMatchSizeWith.fontSizeMin;
-                label.enableAutoSizing = true;
+                label.enableAutoSizing = false;
                 label.fontSize = textToMatchSizeWith.fontSize;
             }
         }
