@@ -248,12 +248,13 @@ public class PageRecogniser
     }
 
     /// <summary>
-    /// Also empties the duplicate-page list, which only the constructor fills.
+    /// Also rebuilds the duplicate-page list from the book's pages, so the turns start again.
     /// </summary>
     public void resetDuplicatesCount()
     {
         duplicatesCount = 0;
         pagesWithDuplicateText.Clear();
+        LookForPagesWithDuplicateText();
     }
     // longest-common-subsequence algorithm
     public int GetLCS(String str1, String str2)

@@ -80,5 +80,9 @@ public class PageRecognitionTests
 
         Assert.Equal(new[] { 1f, 3f, 1f }, Recognise(recogniser,
             "Knock knock, who is there?", "Knock knock, who is there?", "Knock knock, who is there?"));
+
+        // Reading the book again (its reset) starts the turns over at the first page.
+        recogniser.resetDuplicatesCount();
+        Assert.Equal(new[] { 1f, 3f }, Recognise(recogniser, "Knock knock, who is there?", "Knock knock, who is there?"));
     }
 }
