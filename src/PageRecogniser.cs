@@ -116,7 +116,7 @@ public class PageRecogniser
 
         for (int p = 0; p < sortedPageData.Count; p++)
         {
-            PageData pageD = pageData[p];
+            PageData pageD = sortedPageData[p];
 
             List <string> detectList = new List<string>(pageD.DetectionText());
             detectList.Add(pageD.PageText());
