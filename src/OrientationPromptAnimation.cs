@@ -18,6 +18,7 @@ public sealed class OrientationPromptAnimation : MonoBehaviour
     void Awake()
     {
         flowController = GetComponent<GUIFlow>();
+        rect_phone = canvasGroup_phone.transform;
     }
 
     /// <summary>
