@@ -83,6 +83,7 @@ class BasicState : MonoBehaviour, IState
 		
 		if(mat == null){
 			Init();
+			yield break;
 		}
 		
 		float elapsedTime = 0.0f;
