@@ -27,6 +27,8 @@ class BasicState : MonoBehaviour, IState
 
 	public RenderTexture rt;
 
+	Coroutine fade;
+
     public virtual void Init()
     {
         gameObject.SetActive(false);
@@ -54,8 +56,8 @@ class BasicState : MonoBehaviour, IState
 
     public void TransitionIn()
     {
-		StopCoroutine("Fade");
-		StartCoroutine(Fade(0.5f));
+		if (fade != null) StopCoroutine(fade);
+		fade = StartCoroutine(Fade(0.5f));
     }
 
     public Action OnTransitionComplete
