@@ -43,9 +43,8 @@ public class GameController : MonoBehaviour
 
     void Awake()
     {
-        // This sets the separate instance field, not the one Instance reads, so a scene-placed
-        // controller and a lazily built one can both exist.
-        instance = this;
+        // Sets the field that Instance reads, so a scene-placed controller is the one returned.
+        i = this;
 
         // Replaces the "EN" default with the stored language before any other object asks for it.
         currentLanguage = GameFramework.Core.Controllers.DataController.Instance.LoadCurrentLanguage();
