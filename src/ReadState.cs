@@ -69,7 +69,6 @@ internal class ReadState : GameFramework.Menus.MenuPanel {
 	{
 		base.Awake ();
 		VideoPlayer = GetComponent<VideoPlayer> ();
-		VideoPlayer.loopPointReached += OnVideoComplete;
 		video_wave.Prepare ();
 		rect_videoPlayback = img_videoPlayback.GetComponent<RectTransform>();
 	}
@@ -143,6 +142,7 @@ internal class ReadState : GameFramework.Menus.MenuPanel {
 		Button_ReadState.SetReadState += UpdateReadState;
 		Button_PauseReplay.SetReadState += UpdateReadState;
 		Carousel_Books.BookHasBeenSelected += BookSelected;
+		VideoPlayer.loopPointReached += OnVideoComplete;
 	}
 
 
