@@ -78,15 +78,14 @@ public class VideoAnimationPlayer : MonoBehaviour
 
         //Get current frame
         currentFrame = player.frame;
-        // Frames are compared for equality, so a skipped end frame means this block's end is not
-        // caught on that pass.
-        if(transitionToNewLoopBlock && currentFrame.Equals(currentAnimation.endFrame))
+        // A frame at or past the end counts, so a skipped end frame still ends this block.
+        if(transitionToNewLoopBlock && currentFrame >= currentAnimation.endFrame)
         {
             currentAnimation = nextAnimation;
             transitionToNewLoopBlock = false;
             SetVideoFrame(currentAnimation.startFrame);
         }
-        else if(!transitionToNewLoopBlock && currentFrame.Equals(currentAnimation.endFrame))
+        else if(!transitionToNewLoopBlock && currentFrame >= currentAnimation.endFrame)
         {
             // Fires before the next block is chosen, reporting the block that just ended.
             if(LoopPointReached != null){

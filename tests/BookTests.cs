@@ -115,6 +115,24 @@ public class BookTests
     }
 
     [Fact]
+    public void OnADeviceThatSkipsFramesThePresenterStillIdlesWithoutJumpingOut()
+    {
+        // At 15 frames a second the 30 fps clip moves two frames a step, so an odd end frame is skipped.
+        Host.FrameStep = 1f / 15f;
+        try
+        {
+            App.LaunchToHome();
+            var player = Host.Find("Video_Presenter").GetComponent<VideoPlayer>();
+            var seen = new List<long>();
+            for (int i = 0; i < 300; i++) { seen.Add(player.frame); Host.Step(); }
+            long jumpOut = MainMenu.PresenterAnimations.First(a => a.anim == Manifest.Animations.JumpOut).start;
+            Assert.True(player.isPlaying);
+            Assert.DoesNotContain(seen, f => f > jumpOut);
+        }
+        finally { Host.FrameStep = 1f / 30f; }
+    }
+
+    [Fact]
     public void TappingABookDownloadsItWithAProgressBarAndTheBookmarkInfoDeletesIt()
     {
         // The server's book is large enough (about 1 MB) to take several frames to arrive.
