@@ -192,6 +192,10 @@ public sealed class Popup : MonoBehaviour
 	/// </summary>
 	private IEnumerator AnimateIn()
 	{
+		// A close still running would unblock and fade out the popup shown again.
+		StopCoroutine("AnimateOut");
+		LeanTween.cancel(gameObject);
+
 		//Animate the background canvasGroup
 		LeanTween.value(0, 1, 0.3f).setOnUpdate(UpdateCanvasGroupAlpha);
 
@@ -214,7 +218,7 @@ public sealed class Popup : MonoBehaviour
 		LeanTween.scale(panel, Vector3.zero, 0.3f).setEaseInBack();
 
 		//Animate the background canvasGroup
-        LeanTween.value(1, 0, 0.5f).setOnUpdate(UpdateCanvasGroupAlpha);
+        LeanTween.value(gameObject, 1, 0, 0.5f).setOnUpdate(UpdateCanvasGroupAlpha);
 
 		yield return new WaitForSeconds(0.2f);
 
@@ -241,7 +245,7 @@ public sealed class Popup : MonoBehaviour
 	public void ClosePopup()
 	{
         cg.interactable = false;
-		StartCoroutine(AnimateOut());
+		StartCoroutine("AnimateOut");
 	}
 
 	private void UpdateCanvasGroupAlpha(float v)

@@ -184,6 +184,14 @@ public class SettingsTests
         App.LaunchToHome();
         App.Do("push A new book is here!");
         App.WaitForScreen("Label_PopupMain: \"A new book is here!\"", 2);
+
+        // Another message arriving just after the popup is closed shows as the first did.
+        WaitFor(() => Host.Tappable(Host.Find("Button_Close")), 2);
+        Host.Tap(Host.Find("Button_Close"));
+        WaitFor(() => !Host.Tappable(Host.Find("Button_Close")), 1);
+        Firebase.Messaging.FirebaseMessaging.Deliver("And one more!");
+        Host.Wait(1f);
+        Assert.Contains("Label_PopupMain: \"And one more!\"", App.Screen);
         App.Tap("Button_Close");
         WaitFor(() => !App.Shown("Popup_Window"), 2);
         WaitFor(() => Host.Tappable(Host.Find("Button_Menu")), 2);
