@@ -106,7 +106,7 @@ public class SentenceTextAnimation : MonoBehaviour {
         waitTimeBetweenChars = maxTime;
 
         for (int i = 0; i < textLines.Count; i++) {
-            for (int j = 0; j <= textLines[i].lastChar; j++) {
+            for (int j = textLines[i].firstChar; j <= textLines[i].lastChar; j++) {
                 charTweener.DOLocalMoveX(j, -1000f, 0.8f, false).SetEase(Ease.InSine);
                 charTweener.DOLocalMoveY(j, 200f, 0.7f, false).SetEase(Ease.InSine);
                 
@@ -125,7 +125,7 @@ public class SentenceTextAnimation : MonoBehaviour {
     public IEnumerator FadeOutallText()
     {
         for (int i = 0; i < textLines.Count; i++) {
-            for (int j = 0; j <= textLines[i].lastChar; j++) {
+            for (int j = textLines[i].firstChar; j <= textLines[i].lastChar; j++) {
                 charTweener.DOFade(j, 0f, 0.1f);
             }
             yield return new WaitForSeconds(0.2f);

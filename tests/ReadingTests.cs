@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Video;
@@ -204,6 +206,27 @@ public class ReadingTests
         WaitFor(() => App.Shown("Button_Book"), "Home");
         Assert.Contains("Label_BookName: \"The Sleepy Mole\"", App.Screen);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheLastSentenceOnTwoLinesLeavesLineByLine()
+    {
+        // The server's last sentence breaks onto a second line; a scan of that line opens it.
+        string database = Path.Combine(App.NewDataFolder(), "database.json");
+        var tree = JsonNode.Parse(File.ReadAllText(Path.Combine(Host.ProjectFolder, "stubs", "Firebase", "database.json")));
+        tree["BookContent"]["sleepymole"]["en"]["Pages"].AsArray().First(p => (string)p["PageID"] == "2.1")["Text"] = "Now Mo is awake<br>and ready to play.";
+        File.WriteAllText(database, tree.ToJsonString());
+        OpenBook("FIREBASE_DATABASE_FILE=" + database);
+        ToScan();
+        App.Do("camera and ready to play.");
+        App.WaitForScreen("and ready to play.");
+        App.Do("camera ");
+        WaitForButtons();
+
+        // Finishing the book takes the letters off one a frame, each line from its own first letter: all are gone within 1.5 s.
+        App.Tap("Button_Next");
+        WaitFor(() => Sentence == null, "the letters' exit", 1f);
+        App.WaitForScreen("Read again");
     }
 
     [Fact]
