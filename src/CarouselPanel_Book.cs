@@ -301,7 +301,6 @@ public class CarouselPanel_Book : CarouselPanel
     /// </summary>
     public void DeleteBook ()
     {
-        FirebaseAnalytics.Instance.BookDeletedEvent(bookData.ID);
         AudioPlaybackController.Instance.Play(Manifest.AUDIO.Button_DeleteBook.ToString());
 
         Popup.Instance.ShowPopup(Manifest.PopupMessage.DeleteBook);
@@ -327,6 +326,7 @@ public class CarouselPanel_Book : CarouselPanel
         
         bookState = Manifest.BookState.NotAvailable;
 
+        FirebaseAnalytics.Instance.BookDeletedEvent(bookData.ID);
         AssetBundleController.Instance.RemoveSavedAssetBundle(AppContent.Instance.ReturnLocalBundleID(bookData.ID));
         bookStatusDisplay.SetBookState(bookState);
     }
