@@ -108,16 +108,16 @@ public sealed class FirebaseAnalytics : MonoBehaviour
     }
 
     /// <summary>
-    /// Logs the same event name as the replay button, so sound changes are counted as replays.
+    /// Sound changes have their own settings events, so they are not counted as replays.
     /// </summary>
     public void SoundOff()
     {
-        Firebase.Analytics.FirebaseAnalytics.LogEvent("event_P_replay");
+        Firebase.Analytics.FirebaseAnalytics.LogEvent("event_S_sound_off");
     }
 
     public void SoundOn()
     {
-        Firebase.Analytics.FirebaseAnalytics.LogEvent("event_P_replay");
+        Firebase.Analytics.FirebaseAnalytics.LogEvent("event_S_sound_on");
     }
 
 
