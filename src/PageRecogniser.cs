@@ -116,7 +116,7 @@ public class PageRecogniser
 
         for (int p = 0; p < sortedPageData.Count; p++)
         {
-            PageData pageD = pageData[p];
+            PageData pageD = sortedPageData[p];
 
             List <string> detectList = new List<string>(pageD.DetectionText());
             detectList.Add(pageD.PageText());
@@ -248,12 +248,13 @@ public class PageRecogniser
     }
 
     /// <summary>
-    /// Also empties the duplicate-page list, which only the constructor fills.
+    /// Also rebuilds the duplicate-page list from the book's pages, so the turns start again.
     /// </summary>
     public void resetDuplicatesCount()
     {
         duplicatesCount = 0;
         pagesWithDuplicateText.Clear();
+        LookForPagesWithDuplicateText();
     }
     // longest-common-subsequence algorithm
     public int GetLCS(String str1, String str2)
