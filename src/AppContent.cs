@@ -376,9 +376,15 @@ public sealed class AppContent : MonoBehaviour
     //Step 3. Download and save the bundle
     void DownloadBundle(string url, string bundleID, string crc, Manifest.BundleType bT)
     {
-        // A null URL ends the chain without raising DownloadBundleError, so listeners hear nothing
-        // for this case.
-        if (url == null) return;
+        // A null URL ends the chain, and listeners get the error event.
+        if (url == null)
+        {
+            if (DownloadBundleError != null)
+            {
+                DownloadBundleError(bundleID);
+            }
+            return;
+        }
         StartCoroutine(GetFirebaseData.Instance.DownloadAndSaveAssetBundle(url, bundleID, crc, bT, DownloadAndSaveComplete));
     }
 
@@ -400,6 +406,10 @@ public sealed class AppContent : MonoBehaviour
             {
                 BundleDownloadComplete(bundleID,crc,path, bT);
             }
+        }
+        else if (DownloadBundleError != null)
+        {
+            DownloadBundleError(bundleID);
         }
     }
 

@@ -47,8 +47,8 @@ public sealed class AssetBundleController : MonoBehaviour {
     /// </summary>
     private LocalAssetBundle bundleBeingChecked = null;
     /// <summary>
-    /// Rebuilt on every check; entries are the same objects as in localBundles, so updating their
-    /// crc also updates the saved record.
+    /// Rebuilt on every check; entries are copies carrying the live crc, so the saved record only
+    /// changes when a download succeeds.
     /// </summary>
     private List<LocalAssetBundle> requiredBundleUpdates = new List<LocalAssetBundle>();
 
@@ -350,7 +350,7 @@ public sealed class AssetBundleController : MonoBehaviour {
     }
 
     void GetCRCAndUpdateCurrentUpdatingBundle(string url, string bundleID, Manifest.BundleType bT) {
-        if (url.Length > 0) {
+        if (url != null && url.Length > 0) {
             StartCoroutine(GetFirebaseData.Instance.GetLiveBundleCRC(url, bundleID, bT, UpdateCRCCurrentUpdateBundle));
         } else {
             updateInProgress = false;
@@ -359,7 +359,7 @@ public sealed class AssetBundleController : MonoBehaviour {
     }
 
     void UpdateCRCCurrentUpdateBundle(string crc, string bundle, string url, Manifest.BundleType bT) {
-        if (crc.Length > 0) {
+        if (crc != null && crc.Length > 0) {
             //download and save
             bundleBeingChecked.crc = crc;
             StartCoroutine(GetFirebaseData.Instance.DownloadAndSaveAssetBundle(bundleURL, bundle, crc, bT, DownloadAndSaveComplete));
@@ -397,8 +397,7 @@ public sealed class AssetBundleController : MonoBehaviour {
             // Any difference from the stored crc, not only a newer one, queues the bundle for
             // download.
             if (!crc.Equals(bundleBeingChecked.crc)) {
-                bundleBeingChecked.crc = crc;
-                requiredBundleUpdates.Add(bundleBeingChecked);
+                requiredBundleUpdates.Add(new LocalAssetBundle() { bundleID = bundleBeingChecked.bundleID, crc = crc, path = bundleBeingChecked.path, bundleType = bundleBeingChecked.bundleType });
                 checkInProgress = false;
             } else {
                 checkInProgress = false;

@@ -7,6 +7,7 @@ using Bellarel.StorySign;
 using Bellarel.StorySign.Core.Manifest;
 using Bellarel.Utils;
 using Firebase.Database;
+using Firebase.Extensions;
 using Firebase.Storage;
 using Manifest = Bellarel.StorySign.Core.Manifest.Manifest;
 using UnityEngine;
@@ -121,7 +122,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 	{
 		for( int i = 0; i < activeDownloads.Count; i++ )
 		{
-			activeDownloads[i].Dispose();
+			activeDownloads[i].Abort();
 		}
 
 		activeDownloads.Clear();
@@ -262,14 +263,15 @@ public sealed class GetFirebaseData : MonoBehaviour
 
 	void UpdateStageCompleted( DatabaseStates.UpdateStage stage )
 	{
-		activeUpdateProcesses.Remove( stage );
+		// A fetch that finishes after an abort finds its stage no longer queued and is ignored.
+		if( !activeUpdateProcesses.Remove( stage ) )
+			return;
 		ProcessNextUpdateStage();
 	}
 
 	/// <summary>
-	/// Setting aborted stops the stall timer for good, so any later update on this instance never
-	/// times out. The content saved earlier is reloaded, and the update is still reported as
-	/// complete, not as failed.
+	/// Setting aborted stops the stall timer until the next update starts. The content saved
+	/// earlier is reloaded, and the update is still reported as complete, not as failed.
 	/// </summary>
 	void AbortUpdate()
 	{
@@ -302,6 +304,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 		// The current content is cleared before any fetch, so if the update aborts, only the saved
 		// copy reloaded in AbortUpdate restores it.
 		AppContent.Instance.ClearCurrentData();
+		aborted = false;
 
 		// The manifest stage must come first, because the library, language and app copy stages
 		// read database_manifest and skip their fetch if it is null.
@@ -536,7 +539,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 			storage.GetReference( Manifest.URL_Storage_Child_AppData() + pathExtension + bundleID +".manifest" );
 
 		// Fetch the download URL
-		reference.GetDownloadUrlAsync().ContinueWith (task => {
+		reference.GetDownloadUrlAsync().ContinueWithOnMainThread (task => {
 			if ( task != null )
 			{
 				if (!task.IsFaulted && !task.IsCanceled)
@@ -575,7 +578,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 			storage.GetReference( Manifest.URL_Storage_Child_AppData() + pathExtension + bundleID );
 
 		// Fetch the download URL
-		reference.GetDownloadUrlAsync().ContinueWith (task => {
+		reference.GetDownloadUrlAsync().ContinueWithOnMainThread (task => {
 			if ( task != null )
 			{
 				if (!task.IsFaulted && !task.IsCanceled)
@@ -584,14 +587,14 @@ public sealed class GetFirebaseData : MonoBehaviour
 				}
 				else
 				{
-					// On failure the id and crc are passed as null, unlike GetBundleManifestURL,
-					// so the caller can only tell which request failed from the bundle type.
-					result.Invoke( null, null, null, bundleType );
+					// On failure only the URL is passed as null, as in GetBundleManifestURL, so
+					// the caller can tell which request failed.
+					result.Invoke( null, bundleID, crc, bundleType );
 				}
 			}
 			else
 			{
-				result.Invoke( null, null, null, bundleType );
+				result.Invoke( null, bundleID, crc, bundleType );
 			}
 		} );
 	}
@@ -611,12 +614,12 @@ public sealed class GetFirebaseData : MonoBehaviour
 		    //DEV CHECK
 		    if( www != null )
 		    {
-			    // Only network errors are treated as failures here. An HTTP error response still
-			    // goes on to be parsed as JSON.
-			    if ( www.isNetworkError )
+			    // Network and HTTP errors are treated as failures here; only a good response is
+			    // parsed as JSON.
+			    if ( www.isNetworkError || www.isHttpError )
 			    {
 				    Debug.Log("GetLiveBundleCRC Error: " + www.error);
-				    result.Invoke( null, null, null, bT);
+				    result.Invoke( null, bundleID, null, bT);
 			    }
 			    else
 			    {
@@ -720,7 +723,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 				string path = Manifest.LocalStoragePath() + bundleID;
 
 				// The request leaves activeDownloads before the file write, so a language change
-				// that runs StopAnyActiveDownloads at this point cannot dispose a request whose
+				// that runs StopAnyActiveDownloads at this point cannot abort a request whose
 				// data is still being read.
 				activeDownloads.Remove( www );
 
@@ -747,7 +750,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 		{
 			// The whole Manifest node is fetched once in each of the three stages, and each stage
 			// keeps only its own child node.
-			database_manifest.GetValueAsync().ContinueWith( task =>
+			database_manifest.GetValueAsync().ContinueWithOnMainThread( task =>
 			{
 				if( task != null )
 				{
@@ -788,7 +791,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 	{
 		if( database_manifest != null )
 		{
-			database_manifest.GetValueAsync().ContinueWith( task =>
+			database_manifest.GetValueAsync().ContinueWithOnMainThread( task =>
 			{
 				if( task != null )
 				{
@@ -823,7 +826,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 	{
 		if( database_manifest != null )
 		{
-			database_manifest.GetValueAsync().ContinueWith( task =>
+			database_manifest.GetValueAsync().ContinueWithOnMainThread( task =>
 			{
 				if( task != null )
 				{
@@ -858,7 +861,7 @@ public sealed class GetFirebaseData : MonoBehaviour
 	{
 		if( database_bookContent != null )
 		{
-			database_bookContent.GetValueAsync().ContinueWith( task =>
+			database_bookContent.GetValueAsync().ContinueWithOnMainThread( task =>
 			{
 				if( task != null )
 				{
