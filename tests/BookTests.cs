@@ -77,6 +77,17 @@ public class BookTests
     }
 
     [Fact]
+    public void UpdateScreenGoesHomeWhenTheServerLacksTheCoversManifest()
+    {
+        string storage = Storage();
+        File.Delete(Path.Combine(storage, "AppData", "Covers", "covers_en.manifest"));
+        App.LaunchToHome("FIREBASE_STORAGE_FOLDER=" + storage);
+        Assert.Contains("Cover: [sp_ui_cover_blank]", App.Screen);
+        Assert.DoesNotContain(Records(), r => r.bundleID == "covers_en");
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void HomeShowsTheCoversThePresenterAndTheNewContentPopup()
     {
         // Offline, the first visit knows only the bundled library (two books) and has no covers bundle.
@@ -184,6 +195,20 @@ public class BookTests
     }
 
     [Fact]
+    public void ABookWhoseFileTheServerLacksShowsTheDownloadError()
+    {
+        string storage = Storage();
+        File.Delete(BookData(storage, "sleepymole-en"));
+        App.LaunchToHome("FIREBASE_STORAGE_FOLDER=" + storage);
+        var book = Book("sleepymole");
+
+        App.Tap("Button_Book");
+        App.WaitForScreen("Label_PopupMain: \"The book could not be downloaded.\"");
+        Assert.Equal(Manifest.BookState.NotAvailable, book.bookState);
+        App.Tap("Button_Close");
+    }
+
+    [Fact]
     public void BundleRecordsAreUpdatedNotAddedOnlyChangedCRCsAreQueuedAndRemovalDeletesFileAndRecord()
     {
         string storage = Storage();
@@ -218,6 +243,24 @@ public class BookTests
         Assert.Equal(new[] { coversCrc, "BEEF" }, records.Select(r => r.crc));
         string saved = Path.Combine(data, "sleepymole-en");
         Assert.Equal(File.ReadAllText(bundle), File.ReadAllText(saved));
+
+        // Both change again, but the book's new file is not on the server yet: the covers are
+        // saved, and the book keeps its old CRC so that a later check fetches it again.
+        Republish(Path.Combine(storage, "AppData", "Covers", "covers_en"), 0xC0DE);
+        Republish(bundle, 0xF00D);
+        File.Delete(bundle);
+        done = false;
+        AssetBundleController.UpdateCheckCompleted += onDone;
+        try
+        {
+            Host.Run(() => controller.StartCoroutine(controller.CheckForRequiredAssetBundleUpdates()));
+            Assert.True(Host.WaitUntil(() => done, 30));
+        }
+        finally
+        {
+            AssetBundleController.UpdateCheckCompleted -= onDone;
+        }
+        Assert.Equal(new[] { "C0DE", "BEEF" }, Records().Select(r => r.crc));
 
         Host.Run(() => controller.RemoveSavedAssetBundle("sleepymole-en"));
         Assert.False(File.Exists(saved));
