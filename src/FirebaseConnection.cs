@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Firebase;
 using Firebase.Database;
+using Firebase.Extensions;
 using Firebase.Unity.Editor;
 
 /// <summary>
@@ -80,9 +81,9 @@ public sealed class FirebaseConnection : MonoBehaviour
             return;
         }
 
-        // The continuation may run off the main thread, so state changes and event handlers raised
-        // from it can run there too.
-        Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        // The continuation runs on the main thread, as do the state changes and event handlers
+        // raised from it.
+        Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
         {
             var dependencyStatus = task.Result;
             if (dependencyStatus == Firebase.DependencyStatus.Available)
