@@ -262,18 +262,23 @@ public class BookTests
         bool done = false;
         AssetBundleController.OnContentUpdateProgress onDownload = (i, of) => downloads.Add((i, of));
         AssetBundleController.OnAssetBundleEvent onDone = () => done = true;
+        void CheckForUpdates()
+        {
+            done = false;
+            AssetBundleController.UpdateCheckCompleted += onDone;
+            try
+            {
+                Host.Run(() => controller.StartCoroutine(controller.CheckForRequiredAssetBundleUpdates()));
+                Assert.True(Host.WaitUntil(() => done, 30));
+            }
+            finally
+            {
+                AssetBundleController.UpdateCheckCompleted -= onDone;
+            }
+        }
         AssetBundleController.DownloadingContentUpdate += onDownload;
-        AssetBundleController.UpdateCheckCompleted += onDone;
-        try
-        {
-            Host.Run(() => controller.StartCoroutine(controller.CheckForRequiredAssetBundleUpdates()));
-            Assert.True(Host.WaitUntil(() => done, 30));
-        }
-        finally
-        {
-            AssetBundleController.DownloadingContentUpdate -= onDownload;
-            AssetBundleController.UpdateCheckCompleted -= onDone;
-        }
+        try { CheckForUpdates(); }
+        finally { AssetBundleController.DownloadingContentUpdate -= onDownload; }
         Assert.Equal(new[] { (1, 1) }, downloads);
         var records = Records();
         Assert.Equal(new[] { "covers_en", "sleepymole-en" }, records.Select(r => r.bundleID));
@@ -286,17 +291,7 @@ public class BookTests
         Republish(Path.Combine(storage, "AppData", "Covers", "covers_en"), 0xC0DE);
         Republish(bundle, 0xF00D);
         File.Delete(bundle);
-        done = false;
-        AssetBundleController.UpdateCheckCompleted += onDone;
-        try
-        {
-            Host.Run(() => controller.StartCoroutine(controller.CheckForRequiredAssetBundleUpdates()));
-            Assert.True(Host.WaitUntil(() => done, 30));
-        }
-        finally
-        {
-            AssetBundleController.UpdateCheckCompleted -= onDone;
-        }
+        CheckForUpdates();
         Assert.Equal(new[] { "C0DE", "BEEF" }, Records().Select(r => r.crc));
 
         Host.Run(() => controller.RemoveSavedAssetBundle("sleepymole-en"));
