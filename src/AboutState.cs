@@ -78,9 +78,7 @@ class AboutState : MenuPanel
             button_donate.SetActive(false);
         }
 
-        string get_aboutText = AppContent.Instance.ReturnLocalisedString(APPCOPY.label_about_copy);
-
-        copy_about.text = get_aboutText;
+        copy_about.text = AppContent.Instance.ReturnLocalisedString(APPCOPY.label_about_copy);
     }
 
 

@@ -423,8 +423,7 @@ public sealed class AppContent : MonoBehaviour
     /// </summary>
     bool IsBundleDownloaded(string bundleID)
     {
-        bool b = System.IO.File.Exists(Manifest.LocalStoragePath() + bundleID);
-        return b;
+        return System.IO.File.Exists(Manifest.LocalStoragePath() + bundleID);
     }
 
     #endregion

@@ -84,8 +84,7 @@ public sealed class AssetBundleController : MonoBehaviour {
 
     public Sprite ReturnBookCoverAsset(string assetID) {
         if (coversBundle != null) {
-            var loadedAsset = coversBundle.LoadAsset(assetID, typeof(Sprite)) as Sprite;
-            return loadedAsset;
+            return coversBundle.LoadAsset(assetID, typeof(Sprite)) as Sprite;
         }
         return null;
     }
@@ -93,13 +92,11 @@ public sealed class AssetBundleController : MonoBehaviour {
     public Sprite ReturnUIAsset(string assetID) {
         // uiBundle is never null-checked here; a failed load in LoadDefaultUIBundle makes this
         // throw.
-        var loadedAsset = uiBundle.LoadAsset(assetID, typeof(Sprite)) as Sprite;
-        return loadedAsset;
+        return uiBundle.LoadAsset(assetID, typeof(Sprite)) as Sprite;
     }
 
     public VideoClip ReturnVideoAsset(string assetID) {
-        var loadedAsset = uiBundle.LoadAsset(assetID, typeof(VideoClip)) as VideoClip;
-        return loadedAsset;
+        return uiBundle.LoadAsset(assetID, typeof(VideoClip)) as VideoClip;
     }
 
     public void UnloadCurrentBookAndCoverBundles() {

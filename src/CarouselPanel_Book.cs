@@ -89,7 +89,6 @@ public class CarouselPanel_Book : CarouselPanel
         string lang = GameController.Instance.CurrentLanguage().ToString().ToLower();
         string coverPath = Manifest.BundleAssetLocation() + lang + "/" + "cover_" + bookData.ID.ToLower() + "_" + lang + ".png";
         Sprite sp = AssetBundleController.Instance.ReturnBookCoverAsset(coverPath);
-        RectTransform uiTransform = cover.rectTransform;
 
         // With a real cover, the title label is hidden because the cover carries the title; with
         // the default cover the label stays visible to name the book.
