@@ -288,13 +288,13 @@ internal class ScanState : MenuPanel {
 
 			yield return new WaitForSeconds (0.5f);
 
-			System.IntPtr textureShape = System.IntPtr.Zero;
+			System.IntPtr texturePtr = System.IntPtr.Zero;
 			if (scanning) {
 
 				// If this is our first detection attempt, there's no point grabbing
 				// a native texture pointer, so we just pass it null.
 				if (detectionCount.Equals (0)) {
-					TextDetector.DetectText (textureShape);
+					TextDetector.DetectText (texturePtr);
 				} else {
 
 					// The native texture pointer is read at the end of the frame, after rendering;
@@ -304,8 +304,8 @@ internal class ScanState : MenuPanel {
 					if (!scanning) {
 						yield break;
 					}
-					textureShape = StorySignCamera.Instance.ReturnNativeTexturePointer ();
-					TextDetector.DetectText (textureShape);
+					texturePtr = StorySignCamera.Instance.ReturnNativeTexturePointer ();
+					TextDetector.DetectText (texturePtr);
 				}
 				detectionCount++;
 			} else {

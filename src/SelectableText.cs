@@ -31,7 +31,7 @@ public sealed class SelectableText : MonoBehaviour
         tMP_TextEventHandler.onWordSelection.RemoveListener(WordSelected);
     }
 
-    void WordSelected(string word, int w, int o)
+    void WordSelected(string word, int firstCharacterIndex, int length)
     {
         
         // Ignores taps while the parent group is non-interactive, for example during a fade.
