@@ -64,11 +64,11 @@ namespace Bellarel.Utils
             // A capturing group makes Regex.Split keep the matched numbers, so they land at odd
             // indices: "(1.5, -2)" gives "(", "1.5", ", ", "-2", ")". Input with fewer than two
             // numbers throws.
-            string[] parity = System.Text.RegularExpressions.Regex.Split(s, "([-+]?[0-9]*\\.?[0-9]+)");
+            string[] parts = System.Text.RegularExpressions.Regex.Split(s, "([-+]?[0-9]*\\.?[0-9]+)");
             float[] floats = new float[2];
 
-            floats[0] = float.Parse(parity[1], CultureInfo.InvariantCulture); // x
-            floats[1] = float.Parse(parity[3], CultureInfo.InvariantCulture); // y
+            floats[0] = float.Parse(parts[1], CultureInfo.InvariantCulture); // x
+            floats[1] = float.Parse(parts[3], CultureInfo.InvariantCulture); // y
 
             Vector2 returnedVector = new Vector2();
             returnedVector.x = floats[0];
@@ -112,9 +112,7 @@ namespace Bellarel.Utils
         /// </summary>
         public static string DateFormatting ()
         {
-            string dateFormat = "yyyy##MM##dd HH*mm*ss";
-
-            return dateFormat;
+            return "yyyy##MM##dd HH*mm*ss";
         }
     }
 }
