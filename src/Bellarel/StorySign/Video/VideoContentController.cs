@@ -122,8 +122,7 @@ namespace Bellarel.StorySign.Video
             {
                 return null;
             }
-            UnityEngine.Video.VideoClip clip = bookContent.assetBundle.LoadAsset(v) as UnityEngine.Video.VideoClip;
-            return clip;
+            return bookContent.assetBundle.LoadAsset(v) as UnityEngine.Video.VideoClip;
         }
 
 

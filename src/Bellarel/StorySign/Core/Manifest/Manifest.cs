@@ -184,8 +184,7 @@ namespace Bellarel.StorySign.Core.Manifest
 		/// </summary>
 		public static string LocalStoragePath ()
 		{
-			string path = UnityEngine.Application.persistentDataPath + "/";
-			return path;
+			return UnityEngine.Application.persistentDataPath + "/";
 		}
 
 		public static string BookBundlePrefix ()
