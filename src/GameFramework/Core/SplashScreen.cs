@@ -28,8 +28,8 @@ namespace GameFramework.Core
 
          void Awake()
         {
-            // A value of -1 keeps the screen from dimming or sleeping while the splash runs.
-            Screen.sleepTimeout = -1;
+            // Keeps the screen from dimming or sleeping while the splash runs.
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
 
         void OnEnable()

@@ -101,8 +101,8 @@ namespace GameFramework.Core.Controllers {
         /// Defaults: music and SFX on (1), data opt-in off (0), language "EN".
         /// </summary>
         public void SetDefaultStates () {
-            SaveData (DataType.Name.MusicState, (int)1);
-            SaveData (DataType.Name.SFXState, (int)1);
+            SaveData (DataType.Name.MusicState, 1);
+            SaveData (DataType.Name.SFXState, 1);
             SaveData (DataType.Name.OptInToData, 0);
             SaveCurrentLanguage ("EN");
             WriteDataToDisk ();
