@@ -59,8 +59,7 @@ namespace GameFramework.Audio
 		{
 			// Loads the shared audio group table from a Resources folder; later lookups read
 			// defaultAudio.
-			object obj = Resources.Load ("audio/AudioGroups", typeof(GameAudio));
-			defaultAudio = obj as GameAudio;
+			defaultAudio = Resources.Load ("audio/AudioGroups", typeof(GameAudio)) as GameAudio;
 		}
 
 

@@ -355,14 +355,12 @@ namespace GameFramework.Cameras
 		/// </summary>
 		public void SetOverrideState (bool state)
 		{
-			bool overrideState = true;
-
 			if (state == false)
 			{
 				inputState = InputState.None;
 			}
 
-			else if (state == overrideState)
+			else if (state == true)
 			{
 				inputState = InputState.Override;
 			}

@@ -179,8 +179,7 @@ namespace GameFramework.UI.CanvasPFX
         {
             if (name.Length > 0)
             {
-                GameObject go = Instantiate(Resources.Load("pfx/canvas/" + name)) as GameObject;
-                return go;
+                return Instantiate(Resources.Load("pfx/canvas/" + name)) as GameObject;
             }
 
             return null;

@@ -480,8 +480,7 @@ namespace GameFramework.UI.GUIDreams
 
 		Presets GetPreset(int preset)
 		{
-			Presets p = presets[preset];
-			return p;
+			return presets[preset];
 		}
 
 		/// <summary>

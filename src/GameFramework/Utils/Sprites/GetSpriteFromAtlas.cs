@@ -8,8 +8,7 @@ namespace GameFramework.Utils.Sprites
 
         public static Sprite GetSpriteByName(SpriteAtlas atlas, string spriteName)
         {
-            Sprite sprite = atlas.GetSprite(spriteName);
-            return sprite;
+            return atlas.GetSprite(spriteName);
         }
 
         /// <summary>
@@ -19,8 +18,7 @@ namespace GameFramework.Utils.Sprites
         public static Sprite GetSpriteByName(string pathToAtlas, string spriteName)
         {
             SpriteAtlas _atlas = (SpriteAtlas)Resources.Load(pathToAtlas, typeof(SpriteAtlas));
-            Sprite sprite = GetSpriteByName(_atlas, spriteName);
-            return sprite;
+            return GetSpriteByName(_atlas, spriteName);
         }
     }  
 }
