@@ -46,7 +46,7 @@ namespace GameFramework.PlayerInput
         [HideInInspector] public ButtonElements overlay;
 
         [HideInInspector] public Text label;
-        private UIInputObject movement;
+        private UIInputObject inputObject;
 
         public enum AnimState
         {
@@ -65,7 +65,7 @@ namespace GameFramework.PlayerInput
 
         private void Awake()
         {
-            movement = gameObject.GetComponent<UIInputObject>();
+            inputObject = gameObject.GetComponent<UIInputObject>();
 
             // The back plate always uses the UIElement on this object. One is added if missing, so
             // OnDown and OnUp can call it without a null check.
@@ -79,7 +79,7 @@ namespace GameFramework.PlayerInput
             backPlate.container = gameObject;
             // Registration must come after the back plate is assigned, because a phase change may
             // call OnDown or OnUp on it.
-            movement.RegisterSelectionComponent(this);
+            inputObject.RegisterSelectionComponent(this);
 
 
             thisTransform = transform;

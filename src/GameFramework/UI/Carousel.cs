@@ -390,8 +390,8 @@ namespace GameFramework.UI
         public void UpdatePanelSpacing()
         {
             float spacer = -50f;//panel-to-panel spacing
-            float wholetabs = 0;
-            float gamecommondWidth = 0;
+            float previousPanelX = 0;
+            float previousPanelWidth = 0;
             float bookcontainerWidth = 0;
             float XPos = 0;
             //position each menu panel evenly in X direction
@@ -405,11 +405,11 @@ namespace GameFramework.UI
 
                     // Reads the previous panel's anchoredPosition set on the previous pass, so
                     // panels must be placed in order.
-                    wholetabs = carouselPanels[i - 1].thisRectTransform.anchoredPosition.x;
-                    gamecommondWidth = RectTransformExtensions.GetWidth(carouselPanels[i - 1].rect_book_container);
+                    previousPanelX = carouselPanels[i - 1].thisRectTransform.anchoredPosition.x;
+                    previousPanelWidth = RectTransformExtensions.GetWidth(carouselPanels[i - 1].rect_book_container);
                     bookcontainerWidth = RectTransformExtensions.GetWidth(carouselPanels[i].rect_book_container);
                 }
-                XPos = wholetabs + gamecommondWidth / 2 + spacer + bookcontainerWidth / 2;
+                XPos = previousPanelX + previousPanelWidth / 2 + spacer + bookcontainerWidth / 2;
                 carouselPanels[i].xPosInCarousel = XPos;
                 carouselPanels[i].SetPosition(new Vector2(XPos, yHeight));
 

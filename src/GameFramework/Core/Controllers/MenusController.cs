@@ -29,10 +29,10 @@ namespace GameFramework.Core.Controllers
                 // AddComponent.
                 if (instance == null)
                 {
-                    GameObject Instance = new GameObject();
-                    Instance.name = "Menus Controller";
-                    Instance.AddComponent<MenusController>();
-                    DontDestroyOnLoad(Instance);
+                    GameObject go = new GameObject();
+                    go.name = "Menus Controller";
+                    go.AddComponent<MenusController>();
+                    DontDestroyOnLoad(go);
                     return instance;
                 }
                 else
